@@ -1,0 +1,11 @@
+namespace Prinonor.EntityModel.Transactional
+{
+    /// <summary>
+    /// Chooses what disposal does with a transaction left unfinished.
+    /// </summary>
+    public enum TransactionDisposeBehaviour
+    {
+        Commit,
+        Rollback
+    }
+}

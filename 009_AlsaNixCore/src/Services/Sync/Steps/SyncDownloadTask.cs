@@ -1,0 +1,82 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Prinonor.Common.Debugging;
+using Prinonor.Common.Extensions;
+using Prinonor.Common.Net.Http;
+using Prinonor.ContentModel.Progress;
+using Prinonor.ContentModel.Threading;
+using AlsaNix.Core.Extensions;
+using AlsaNix.Core.Models.Network;
+using AlsaNix.Core.Packaging;
+
+namespace AlsaNix.Core.Services.Sync.Steps
+{
+    /// <summary>
+    /// Fetches either the changes or, on a full sync, the complete data set from the stored server.
+    /// </summary>
+    internal class SyncDownloadTask : TaskFunction<SyncParameter, SyncParameter>
+    {
+        private const string SyncUrl = "sync";
+        private readonly ICompanyRegistrationService _companyRegistrationService;
+
+        public SyncDownloadTask(ICompanyRegistrationService companyRegistrationService)
+        {
+            _companyRegistrationService = companyRegistrationService;
+        }
+
+        protected override async Task<SyncParameter> Execute(SyncParameter parameter,
+            CancellationToken ct,
+            IProgress<ProgressState> progress)
+        {
+            using (new StopwatchUtils("Download - Sync"))
+            {
+                ActiveStaff staff = parameter.Staff;
+
+                // Puts the staff token on the shared client, so later requests in the chain carry
+                // it too.
+                parameter.HttpClient.AddAuthHeader(staff.AccessToken);
+
+                bool fullSync = await parameter.AppSettingsService.RequireFullSync();
+                var isFirstStart = await parameter.AppSettingsService.IsFirstAppStart();
+                // The first-start flag is cleared before the download succeeds; if the download
+                // then fails, the next sync may be a delta sync only.
+                parameter.AppSettingsService.SetIsFirstAppStart(false).FireAndForget();
+                // The first start always forces a full download, since the local database is still
+                // empty.
+                fullSync = fullSync || isFirstStart;
+                parameter.SyncProgress.UpdateProgressText("sync_message_download");
+
+                parameter.Downloaded = await DownloadData(parameter.HttpClient, fullSync);
+                // Marks the download as done so the confirmation step will acknowledge it.
+                parameter.SyncFinished = true;
+
+                return parameter;
+            }
+        }
+
+        private async Task<Models.Network.SyncDownload> DownloadData(Prinonor.Common.Net.Http.JsonHttpClient client, bool fullSync)
+        {
+            return await client.GetParsed<Models.Network.SyncDownload>(
+                await GetSyncUrl(fullSync));
+        }
+
+        private Task<string> GetSyncUrl(bool fullSync)
+        {
+            return fullSync ? GetFullSyncQueryUrl() : GetSyncQueryUrl();
+        }
+
+        private async Task<string> GetSyncQueryUrl()
+        {
+            var backend = await _companyRegistrationService.GetLocalBackend();
+            return $"{backend.Url}?ALSANIXMobile/1_0/{SyncUrl}";
+        }
+
+        private async Task<string> GetFullSyncQueryUrl()
+        {
+            var backend = await _companyRegistrationService.GetLocalBackend();
+            // Same as the delta URL, with "&full" appended to ask for all data.
+            return $"{backend.Url}?ALSANIXMobile/1_0/{SyncUrl}&full";
+        }
+    }
+}
