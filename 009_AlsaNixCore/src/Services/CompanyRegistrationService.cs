@@ -41,7 +41,7 @@ namespace AlsaNix.Core.Services
 
             // The id and device token go into the query unencoded, so any reserved URL characters
             // in them change the request.
-            string url = InfoServerUrlPrefix + companyId + InfoServerUrlSuffix + uniqueDeviceToken;
+            string url = (System.Environment.GetEnvironmentVariable("ALSANIX_REGISTRY_URL") ?? InfoServerUrlPrefix) + companyId + InfoServerUrlSuffix + uniqueDeviceToken;
 
             return _httpClient.GetParsed<BackendData>(url);
         }
