@@ -3,6 +3,7 @@ using Prinonor.Common.Sqlite;
 using Prinonor.Common.Sqlite.Database;
 using JetBrains.Annotations;
 using SQLite;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Prinonor.EntityModel.SQLite
 {

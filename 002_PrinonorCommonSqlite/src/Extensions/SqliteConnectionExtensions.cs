@@ -38,7 +38,7 @@ namespace Prinonor.Common.Sqlite.Extensions
                 // KEY(A,B))". FTS flags make it a virtual table.
                 var query = ("create " + (fts3 || fts4 ? "virtual " : string.Empty) + "table if not exists \"" + map.TableName + "\" "
                     + (fts3 ? "using fts3 " : fts4 ? "using fts4 " : string.Empty)
-                    + "(\n" + string.Join(",\n", map.Columns.Select(p => Orm.SqlDecl(p, connection.StoreDateTimeAsTicks)).ToArray())).Replace("primary key", "")
+                    + "(\n" + string.Join(",\n", map.Columns.Select(p => Orm.SqlDecl(p, connection.StoreDateTimeAsTicks, connection.StoreTimeSpanAsTicks)).ToArray())).Replace("primary key", "")
                     + ",PRIMARY KEY(" + string.Join(",", map.Columns.Where(c => c.IsPK).Select(c => c.Name))
                     + "))";
                 connection.Execute(query);

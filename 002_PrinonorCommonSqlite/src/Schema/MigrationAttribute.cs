@@ -10,8 +10,11 @@ namespace Prinonor.Common.Sqlite.Schema
 	[AttributeUsage(AttributeTargets.Class)]
 	public class MigrationAttribute : Attribute
 	{
+		/// <param name="targetVersion">The schema version the marked migrator migrates to</param>
+		public MigrationAttribute(uint targetVersion) => TargetVersion = targetVersion;
+
 		/// <summary>
-		/// This is never assigned, so it always reads as 0.
+		/// The schema version reached once the marked migrator has run.
 		/// </summary>
 		[PublicAPI]
 		public uint TargetVersion { get; }

@@ -37,7 +37,7 @@ namespace Prinonor.Common.Sqlite.Services
 			public ConnectionEntry(SQLiteAsyncConnectionExt connection) => Connection = connection;
 		}
 
-		public DatabaseConnectionService([NotNull] IDatabaseConfiguration databaseConfiguration)
+		public DatabaseConnectionService([JetBrains.Annotations.NotNull] IDatabaseConfiguration databaseConfiguration)
 		{
 			SimpleContracts.RequiresNotNull(databaseConfiguration, nameof(databaseConfiguration));
 			_databaseConfiguration = databaseConfiguration;
@@ -168,7 +168,7 @@ namespace Prinonor.Common.Sqlite.Services
 		{
 			// Stores DateTime values as ticks. Changing this would change how timestamps,
 			// including log Timestamp, are written to existing databases.
-			var sqlCon = new SQLiteConnectionWithLock(new SQLiteConnectionString(databasePath, storeDateTimeAsTicks: true), OpenFlags);
+			var sqlCon = new SQLiteConnectionWithLock(new SQLiteConnectionString(databasePath, OpenFlags, storeDateTimeAsTicks: true));
 			return new SQLiteAsyncConnectionExt(sqlCon);
 		}
 	}

@@ -48,7 +48,7 @@ namespace Prinonor.ContentModel.Threading
             int index = 0;
             foreach (var listElement in listElements)
             {
-                var added = await workCollection.TryAddAsync(new Work(index++, listElement), ct).AnyContext();
+                await workCollection.AddAsync(new Work(index++, listElement), ct).AnyContext();
             }
             // Lets OutputAvailableAsync return false once drained, which ends each worker loop.
             workCollection.CompleteAdding();
@@ -113,9 +113,9 @@ namespace Prinonor.ContentModel.Threading
                 // ends the loop.
                 for (; await asyncCollection.OutputAvailableAsync(_ct).AnyContext();)
                 {
-                    var takeResult = await asyncCollection.TryTakeAsync(_ct).AnyContext();
-                    if (!takeResult.Success) break;
-                    var work = takeResult.Item;
+                    Work work;
+                    try { work = await asyncCollection.TakeAsync(_ct).AnyContext(); }
+                    catch (InvalidOperationException) { break; }
                     // The visitor's result is not stored; elements are expected to be changed in
                     // place.
                     var listEntry = await _func.Run(work.Param, _ct, progress).AnyContext();

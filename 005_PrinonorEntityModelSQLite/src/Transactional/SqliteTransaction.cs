@@ -3,6 +3,7 @@ using Prinonor.Common;
 using Prinonor.EntityModel.Transactional;
 using JetBrains.Annotations;
 using SQLite;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Prinonor.EntityModel.Sqlite.Transactional
 {
