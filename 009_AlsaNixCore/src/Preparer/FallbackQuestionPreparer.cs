@@ -3,11 +3,7 @@ using Prinonor.Common;
 using Prinonor.Common.Debugging;
 using Prinonor.Questionnaire.Blueprint;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
-using AlsaNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireFloatInput;
-using AlsaNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireRadioButton;
-using AlsaNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireSingleCheckbox;
-using AlsaNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireTextInput;
-using AlsaNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireTextOutput;
+using AlsaNix.Core.Models.ViewItems.Questionnaire.Items;
 
 namespace AlsaNix.Core.Preparer
 {
@@ -37,16 +33,16 @@ namespace AlsaNix.Core.Preparer
 
             switch (rawQuestion.QType)
             {
-                case QuestionType.Unknown:
+                case QuestionType.ShortFreeText:
                     return new List<IQuestionnaireEntryBlueprint> { new QuestionnaireTextInput.Blueprint() };
-                case QuestionType.NumericArea:
+                case QuestionType.TextInput:
                     // Numeric areas reuse the text input with its flag set to true.
                     return new List<IQuestionnaireEntryBlueprint> { new QuestionnaireTextInput.Blueprint(true) };
-                case QuestionType.RadioButton:
+                case QuestionType.Integer:
                     return new List<IQuestionnaireEntryBlueprint> { new QuestionnaireRadioButton.Blueprint() };
-                case QuestionType.Float:
+                case QuestionType.FloatingPoint:
                     return new List<IQuestionnaireEntryBlueprint> { new QuestionnaireFloatInput.Blueprint() };
-                case QuestionType.CheckBox:
+                case QuestionType.Checkbox:
                     return new List<IQuestionnaireEntryBlueprint> { new QuestionnaireSingleCheckbox.Blueprint() };
                 // Any other type gets no item; the null is returned to the caller after a warning.
                 default:

@@ -71,7 +71,7 @@ namespace AlsaNix.Core.Preparer
             allBlocks.AddRange(blocks);
 
             //Create actual nice framework.
-            questionnaire = new TallevioQuestionnaire(allBlocks.Build() as QuestionnairePage);
+            questionnaire = new TallevioQuestionnaire(allBlocks.Build(null) as QuestionnairePage);
 
             // Runs after the tree exists, the only hook that can search the built fields.
             LastChance(questionnaire);

@@ -7,7 +7,6 @@ using Prinonor.Common.Extensions;
 using Prinonor.Common.Mono;
 using Prinonor.Common.Net.Http;
 using Prinonor.Common.Types.DeviceInfo;
-using AlsaNix.Core.Packaging;
 using AlsaNix.Core.Services.Settings;
 
 namespace AlsaNix.Core.Services

@@ -216,7 +216,7 @@ namespace AlsaNix.Core.ViewModels
         private async Task SelectBirthday()
         {
             // The picked date is taken as is. No range check is done here against a future date.
-            DateTime choosenDate = await _popupService.PickDate();
+            DateTime choosenDate = await _popupService.PickDate(BirthDate);
             BirthDate = choosenDate;
         }
     }

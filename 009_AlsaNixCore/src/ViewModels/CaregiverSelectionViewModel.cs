@@ -6,7 +6,7 @@ using Prinonor.Common.Debugging;
 using Prinonor.Common.Extensions;
 using Prinonor.Common.Mono;
 using Prinonor.Common.MvvmCross.Collections;
-using Prinonor.Common.SimpleContracts;
+using Prinonor.Common;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;

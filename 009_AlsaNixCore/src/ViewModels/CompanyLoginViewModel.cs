@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Prinonor.Common.Debugging;
 using Prinonor.Common.Extensions;
 using Prinonor.Common.Mono;
-using Prinonor.Common.SimpleContracts;
+using Prinonor.Common;
 using Prinonor.Common.Types.DeviceInfo;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Prinonor.Common.SimpleContracts;
+using Prinonor.Common;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using Prinonor.Common.Extensions;
-using Prinonor.Common.SimpleContracts;
+using Prinonor.Common;
 using MvvmCross.Navigation;
 using AlsaNix.Core.Services;
 using AlsaNix.Core.Services.Settings;

@@ -52,7 +52,7 @@ namespace AlsaNix.Core.ViewModels
 
             // Any answer other than the positive button, including a dismissed dialog, leaves the
             // user logged in.
-            if (logoutResult == AlertResult.Positive)
+            if (logoutResult == AlertResult.Yes)
             {
                 // Logout goes through the sync screen in OnLogout state rather than ending the
                 // session here.

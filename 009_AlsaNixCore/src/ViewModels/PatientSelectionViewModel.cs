@@ -11,7 +11,6 @@ using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.FieldBinding;
 using AlsaNix.Core.Commands;
-using AlsaNix.Core.Commands.Interface;
 using AlsaNix.Core.Models.Database.Projections;
 using AlsaNix.Core.Services.Patient;
 using AlsaNix.Core.Services.Settings;

@@ -4,14 +4,13 @@ using System.Threading.Tasks;
 using Prinonor.Common.Debugging;
 using Prinonor.Common.Extensions;
 using Prinonor.Common.Types.DeviceInfo;
-using Prinonor.ContentModel.Extensions;
-using MoreLinq;
+using Prinonor.Common;
+using System.Linq;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.FieldBinding;
 using MvvmCross.ViewModels;
 using AlsaNix.Core.Commands;
-using AlsaNix.Core.Database;
 using AlsaNix.Core.Exceptions;
 using AlsaNix.Core.Models.Database.Main;
 using AlsaNix.Core.Services;
@@ -19,7 +18,6 @@ using AlsaNix.Core.Services.Password;
 using AlsaNix.Core.Services.Settings;
 using AlsaNix.Core.Services.Staff;
 using AlsaNix.Core.ViewModels.Base;
-using AlsaNix.Core.ViewModels.Log;
 
 namespace AlsaNix.Core.ViewModels
 {

@@ -71,7 +71,7 @@ namespace AlsaNix.Core.Services.Database
             {
                 typeof(Form),
                 typeof(ContactPerson),
-                typeof(Patient),
+                typeof(Models.Database.Patient),
                 typeof(Personal),
             };
 

@@ -1,5 +1,3 @@
-using Prinonor.Common.MvvmCross.Core.Services;
-
 namespace AlsaNix.Core.Services.Password
 {
 	/// <summary>

@@ -1,15 +1,8 @@
 using System;
 using Prinonor.Common;
 using Prinonor.ContentModel;
-using Prinonor.ContentModel.Cms;
-using Prinonor.ContentModel.CmsExtensions;
 using Prinonor.Questionnaire;
-using Prinonor.Questionnaire.Mapping;
-using Prinonor.Questionnaire.MvvmCross.Items;
 using Prinonor.Questionnaire.Validation;
-using AlsaNix.Core.Relational;
-using AlsaNix.Core.Resources;
-using AlsaNix.Core.Services.Questions;
 
 namespace AlsaNix.Core.Services.Questionnaire
 {

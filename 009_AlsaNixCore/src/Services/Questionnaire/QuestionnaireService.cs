@@ -9,7 +9,6 @@ using Prinonor.Common.Sqlite.Extensions;
 using Prinonor.Common.Sqlite.Utils.Batch;
 using AlsaNix.Core.Extensions;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
-using AlsaNix.Core.Questionnaire;
 using AlsaNix.Core.Services.Questionnaire.Queries;
 using AlsaNix.Core.Services.Settings;
 using AlsaNix.Core.Services.Staff;

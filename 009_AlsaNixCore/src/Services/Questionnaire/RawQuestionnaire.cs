@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
-using AlsaNix.Core.Questionnaire;
-using AlsaNix.Core.Services.Questionnaire.Queries.Model;
 using AlsaNix.Core.ViewModels;
 
 namespace AlsaNix.Core.Services.Questionnaire

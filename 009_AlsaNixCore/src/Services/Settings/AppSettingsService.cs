@@ -5,7 +5,7 @@ using Prinonor.Common;
 using Prinonor.Common.Debugging;
 using Prinonor.Common.Extensions;
 using Prinonor.Common.Sqlite.Database;
-using Prinonor.Common.Sqlite.Utils;
+using SqlLogger = Prinonor.Common.Sqlite.Utils.SqlLogger;
 using SQLite;
 using AlsaNix.Core.Extensions;
 using AlsaNix.Core.Models.Database.Main;

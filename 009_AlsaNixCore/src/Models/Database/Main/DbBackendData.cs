@@ -4,7 +4,7 @@ using SQLite;
 
 namespace AlsaNix.Core.Models.Database.Main
 {
-    [Preserve(AllMembers = true)]
+    [Prinonor.Common.Mono.Preserve(AllMembers = true)]
     public class DbBackendData
     {
         /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Prinonor.Common.MvvmCross.Binding.Helpers;
 using Prinonor.Questionnaire.Blueprint;
 using Prinonor.Questionnaire.Instance;
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Prinonor.Common.Extensions;
 using Prinonor.ContentModel.Progress;
 using Prinonor.ContentModel.Threading;
-using AlsaNix.Core.Packaging;
 
 namespace AlsaNix.Core.Services.Sync.Steps
 {

@@ -8,7 +8,6 @@ using Prinonor.ContentModel.Progress;
 using Prinonor.ContentModel.Threading;
 using AlsaNix.Core.Extensions;
 using AlsaNix.Core.Models.Network;
-using AlsaNix.Core.Packaging;
 
 namespace AlsaNix.Core.Services.Sync.Steps
 {

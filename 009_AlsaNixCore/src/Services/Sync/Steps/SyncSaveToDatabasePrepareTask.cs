@@ -23,7 +23,7 @@ namespace AlsaNix.Core.Services.Sync.Steps
             List<ISyncSaveToDatabaseWorker> tasks = new List<ISyncSaveToDatabaseWorker>();
 
             // The order here sets the order of the worker list handed to the parallel save step.
-            CreateNormalTask<Patient>(tasks, parameter, download.Patients);
+            CreateNormalTask<Models.Database.Patient>(tasks, parameter, download.Patients);
             CreateNormalTask<Personal>(tasks, parameter, download.Personal);
             CreateNormalTask<Form>(tasks, parameter, download.Forms);
             CreateNormalTask<ContactPerson>(tasks, parameter, download.ContactPersons);

@@ -5,8 +5,6 @@ using Prinonor.Questionnaire.Blueprint;
 using Prinonor.Questionnaire.MvvmCross;
 using Prinonor.Questionnaire.MvvmCross.Fields;
 using Prinonor.Questionnaire.Validation;
-using AlsaNix.Core.Models.Database.Questionnaire;
-using AlsaNix.Core.Models.Database.Questionnaire.Contents;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Validators;
 using AlsaNix.Core.Preparer;
@@ -87,7 +85,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         /// A textbox where the user can write notes.
         /// </summary>
         public static ActionQuestionPreparer.PrepareAction FreeText(int maxLength)
-           => (q, a, param) => new QuestionnaireTextInput.Blueprint(hasKeyboard: true, maxLength: maxLength);
+           => (q, a, param) => new QuestionnaireTextInput.Blueprint(isMultiline: true, maxLength: maxLength);
 
         /// <summary>
         /// A date input, which is automatically filled with the current date.
@@ -96,7 +94,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         {
             // Date drops the time part, so the stored "HH:mm" is always 00:00, e.g. "5.3.2024
             // 00:00" with the day unpadded and the month unpadded.
-            DateTime now = DateTime.Now.Date;
+            DateTime now = System.DateTime.Now.Date;
             // Prefills only an empty or whitespace answer, so a date already entered or loaded is
             // kept when the questionnaire is rebuilt.
             if (string.IsNullOrWhiteSpace(a.Wert))
@@ -123,10 +121,10 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 WarningValidators = new List<IValueValidator<DateTime?>>
                 {
                     new AgeValidator(
-                    maxYears: ageWarning,
+                    ageWarning: ageWarning,
                     allowNull: false,
-                    onError: null,
-                    warningKey: "questionnaire_admin_validation_bb5age")
+                    dateProvider: null,
+                    key: "questionnaire_admin_validation_bb5age")
                 },
             };
 
@@ -164,7 +162,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                         {
                             ParsedWarningValidators = new List<IValueValidator<int?>>
                             {
-                                new BetweenValidator(min, max, allowNull, errorKey: errorKey)
+                                new BetweenValidator(min, max, allowNull, key: errorKey)
                             }
                         };
 
@@ -173,7 +171,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                         {
                             ParsedWarningValidators = new List<IValueValidator<float?>>
                             {
-                                new BetweenValidatorFloat(min, max, allowNull, errorKey: errorKey)
+                                new BetweenValidatorFloat(min, max, allowNull, key: errorKey)
                             }
                         };
 
@@ -248,7 +246,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         /// Text-input with keyboard.
         /// </summary>
         public static ActionQuestionPreparer.PrepareAction DetailedDefinition = (q, a, param) =>
-            new QuestionnaireTextInput.Blueprint(hasKeyboard: true, maxLength: 0)
+            new QuestionnaireTextInput.Blueprint(isMultiline: true, maxLength: 0)
             {
                 Source = AnswerSource.Extension1,
             };
@@ -262,11 +260,11 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             // to Extension2, leaving Wert untouched.
             return new List<IQuestionnaireEntryBlueprint>
             {
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Extension1,
                 },
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Extension2,
                 }
@@ -282,13 +280,13 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             // hints.
             return new List<IQuestionnaireEntryBlueprint>
             {
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Extension1,
                     Title = EventedLanguageBinder.Default.GetText("questionnaire_general_surname"),
                     Hint = string.Empty,
                 },
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Extension2,
                     Title = EventedLanguageBinder.Default.GetText("questionnaire_general_lastname"),
@@ -306,7 +304,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             // surname fields.
             return new List<IQuestionnaireEntryBlueprint>
             {
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Wert,
                     Title = EventedLanguageBinder.Default.GetText("questionnaire_general_surname"),
@@ -324,21 +322,21 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             // the case number is marked as not mandatory.
             return new List<IQuestionnaireEntryBlueprint>
             {
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Extension1,
                     Title = EventedLanguageBinder.Default.GetText("questionnaire_general_surname"),
                     Hint = string.Empty,
                     Editable = false,
                 },
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Extension2,
                     Title = EventedLanguageBinder.Default.GetText("questionnaire_general_lastname"),
                     Hint = string.Empty,
                     Editable = false,
                 },
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Wert,
                     Title = EventedLanguageBinder.Default.GetText("questionnaire_general_InsuranceAndCaseNumber"),
@@ -356,7 +354,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             if (string.IsNullOrWhiteSpace(a.Wert))
                 a.Wert = param.Staff.DisplayName;
 
-            return new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0);
+            return new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0);
         };
 
         /// <summary>
@@ -372,7 +370,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 a.Extension1 = $"{p.Lastname} , {p.Firstname}";
             }
 
-            return new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0);
+            return new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0);
         };
 
         /// <summary>
@@ -388,7 +386,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 a.Wert = p.Firstname;
             }
 
-            return new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+            return new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
             {
                 IsMandatory = false,
                 Editable = false
@@ -407,7 +405,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 a.Wert = p.Lastname;
             }
 
-            return new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+            return new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
             {
                 IsMandatory = false,
                 Editable = false
@@ -427,7 +425,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 a.Extension1 = p.Lastname;
             }
 
-            return new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+            return new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
             {
                 IsMandatory = false,
                 Editable = false
@@ -443,7 +441,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 {
                     Source = AnswerSource.Wert
                 },
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Extension1
                 }
@@ -463,7 +461,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 {
                     Source = AnswerSource.Wert
                 },
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Extension1, 
                     Title = "",
@@ -481,7 +479,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 {
                     Source = AnswerSource.Wert
                 },
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Extension1,
                     Title = "",
@@ -499,7 +497,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 {
                     Source = AnswerSource.Wert
                 },
-                new QuestionnaireTextInput.Blueprint(hasKeyboard: false, maxLength: 0)
+                new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
                 {
                     Source = AnswerSource.Extension1,
                     Title = "",

@@ -17,6 +17,7 @@ using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Validators;
 using AlsaNix.Core.Services.Popup;
 using IValueValidator = Prinonor.Questionnaire.MvvmCross.Fields.IValueValidator<System.DateTime?>;
+using Instance = Prinonor.Questionnaire.Instance;
 
 namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 {

@@ -5,6 +5,7 @@ using Prinonor.Questionnaire.Blueprint;
 using Prinonor.Questionnaire.Instance;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Preparer.QuestionMatcher;
+using Instance = Prinonor.Questionnaire.Instance;
 
 namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 {

@@ -9,6 +9,7 @@ using AlsaNix.Core.Extensions;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Validators;
 using IValueValidator = Prinonor.Questionnaire.MvvmCross.Fields.IValueValidator<float?>;
+using Instance = Prinonor.Questionnaire.Instance;
 
 namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 {

@@ -1,6 +1,5 @@
 using Prinonor.Questionnaire.MvvmCross.Fields;
 using Prinonor.Questionnaire.Validation;
-using AlsaNix.Core.Models.ViewItems.Questionnaire.View;
 using MvvmCross.Plugin.FieldBinding.Helper;
 
 namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Validators
