@@ -1,0 +1,53 @@
+// Stand-in for the Android-only parts of outside packages (there is no Android here): Serilog's Android
+// log sink (Serilog.Sinks.Xamarin's AndroidLog()), writing to Android.Util.Log, and ModernHttpClient's
+// NativeMessageHandler, which hands every request to .NET's own HttpClientHandler.
+using System;
+using System.IO;
+using System.Net.Http;
+using Serilog.Configuration;
+using Serilog.Core;
+using Serilog.Events;
+using Serilog.Formatting.Display;
+
+namespace Serilog
+{
+	public static class AndroidLoggerConfigurationExtensions
+	{
+		/// <summary>
+		/// Writes events to the Android log, tagged with their SourceContext.
+		/// </summary>
+		public static LoggerConfiguration AndroidLog(this LoggerSinkConfiguration sinkConfiguration, LogEventLevel restrictedToMinimumLevel = LogEventLevel.Verbose,
+			string outputTemplate = "{Message:lj}{NewLine}{Exception}", IFormatProvider formatProvider = null) =>
+			sinkConfiguration.Sink(new AndroidLogSink(new MessageTemplateTextFormatter(outputTemplate, formatProvider)), restrictedToMinimumLevel);
+
+		private sealed class AndroidLogSink : ILogEventSink
+		{
+			private readonly MessageTemplateTextFormatter _formatter;
+
+			public AndroidLogSink(MessageTemplateTextFormatter formatter) => _formatter = formatter;
+
+			public void Emit(LogEvent logEvent)
+			{
+				using var writer = new StringWriter();
+				_formatter.Format(logEvent, writer);
+				var tag = logEvent.Properties.TryGetValue("SourceContext", out var context) && context is ScalarValue { Value: string name } ? name : "Serilog";
+				var priority = logEvent.Level switch
+				{
+					LogEventLevel.Verbose => Android.Util.LogPriority.Verbose,
+					LogEventLevel.Debug => Android.Util.LogPriority.Debug,
+					LogEventLevel.Information => Android.Util.LogPriority.Info,
+					LogEventLevel.Warning => Android.Util.LogPriority.Warn,
+					_ => Android.Util.LogPriority.Error
+				};
+				Android.Util.Log.WriteLine(priority, tag, writer.ToString().TrimEnd());
+			}
+		}
+	}
+}
+
+namespace ModernHttpClient
+{
+	public class NativeMessageHandler : HttpClientHandler
+	{
+	}
+}
