@@ -14,13 +14,12 @@ namespace AlsaNix.Droid.Converter
 
         protected override int Convert(FormState value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Finished and Uploaded share one icon; NotStarted and unknown states give 0.
+            // Finished and Locked share one icon; Pending and unknown states give 0.
             return value switch
             {
-                FormState.NotStarted => 0,
+                FormState.Pending => 0,
                 FormState.Finished => Resource.Drawable.ic_cloud_done,
-                FormState.Deleted => Resource.Drawable.ic_broken_image,
-                FormState.Uploaded => Resource.Drawable.ic_cloud_done,
+                FormState.Locked => Resource.Drawable.ic_cloud_done,
                 _ => 0
             };
         }

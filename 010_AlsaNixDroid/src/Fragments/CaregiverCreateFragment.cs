@@ -28,7 +28,7 @@ namespace AlsaNix.Droid.Fragments
 	/// </summary>
 	public class CaregiverCreateFragment : MvxAppCompatDialogFragment<CaregiverCreateViewModel>
 	{
-		public override Dialog OnCreateDialog(Bundle savedInstanceState)
+		public override Android.App.Dialog OnCreateDialog(Bundle savedInstanceState)
 		{
 			// The binding context must exist before BindingInflate, so the inflated layout can
 			// bind against the view model.
