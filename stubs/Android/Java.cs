@@ -1,5 +1,6 @@
 // Stand-in for the Android host (there is no Android here): Java.Lang's object model on top of .NET
-// reflection, and the attributes of Android.Runtime. There is no JNI; Java handles are ignored.
+// reflection, the attributes of Android.Runtime, and the exception of Java.Net that a device without
+// network gives. There is no JNI; Java handles are ignored.
 using System;
 using System.Reflection;
 
@@ -128,6 +129,19 @@ namespace Java.Lang.Reflect
 				throw new Java.Lang.IllegalArgumentException(_field.Name);
 			var value = _field.GetValue(obj);
 			return value == null || value is Java.Lang.Object ? (Java.Lang.Object)value : throw new Java.Lang.IllegalArgumentException(_field.Name);
+		}
+	}
+}
+
+namespace Java.Net
+{
+	/// <summary>
+	/// What the platform's HTTP stack throws when the device has no network (no host can be resolved).
+	/// </summary>
+	public class UnknownHostException : Java.Lang.Throwable
+	{
+		public UnknownHostException(string message) : base(message)
+		{
 		}
 	}
 }

@@ -1,9 +1,12 @@
 // Stand-in for the Android-only parts of outside packages (there is no Android here): Serilog's Android
 // log sink (Serilog.Sinks.Xamarin's AndroidLog()), writing to Android.Util.Log, and ModernHttpClient's
-// NativeMessageHandler, which hands every request to .NET's own HttpClientHandler.
+// NativeMessageHandler, which hands every request to .NET's own HttpClientHandler (none while the
+// device's network is off).
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using Serilog.Configuration;
 using Serilog.Core;
 using Serilog.Events;
@@ -49,5 +52,12 @@ namespace ModernHttpClient
 {
 	public class NativeMessageHandler : HttpClientHandler
 	{
+		/// <summary>
+		/// The device's network switch: while off, every request fails as the platform's stack fails on a phone without a connection.
+		/// </summary>
+		public static bool NetworkOff { get; set; }
+
+		protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+			NetworkOff ? Task.FromException<HttpResponseMessage>(new Java.Net.UnknownHostException($"Unable to resolve host \"{request.RequestUri?.Host}\": No address associated with hostname")) : base.SendAsync(request, cancellationToken);
 	}
 }

@@ -95,15 +95,16 @@ namespace AlsaNix.Core.ViewModels.Questionnare
 
         private async Task LoadForms()
         {
+            // Taken before the first await, so a disappearance during the load still asks for the next one.
+            var needsUpdate = _needsUpdate;
+            _needsUpdate = false;
             // Form types are reloaded on every call, even when the form list itself is skipped.
             _formTypes = await _questionnaireService.LoadAvailableFormTypes();
 
-            if (!_needsUpdate)
+            if (!needsUpdate)
             {
                 return;
             }
-
-            _needsUpdate = false;
 
             var forms = await _questionnaireService.LoadForms(Parameter.PatientId);
 
