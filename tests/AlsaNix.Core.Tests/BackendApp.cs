@@ -13,10 +13,9 @@ using Prinonor.Common.Net.Http;
 using Prinonor.MvvmCross.Plugins.Localisation;
 using AlsaNix.Backend;
 using AlsaNix.Core.Services.Staff;
-using AlsaNix.Core.Tests;
 using AlsaNix.Core.ViewModels;
 
-namespace AlsaNix.Sync.Tests
+namespace AlsaNix.Core.Tests
 {
 	/// <summary>
 	/// The app as AppFixture starts it, with the backend stand-in started in-process, the navigation
@@ -70,6 +69,17 @@ namespace AlsaNix.Sync.Tests
 			viewModel.StaffId.Value = staffId;
 			viewModel.Password.Value = password;
 			await viewModel.LoginCommand.ExecuteAsync();
+			return viewModel;
+		}
+
+		/// <summary>
+		/// Waits until a view model of the type is shown and started; returns the one shown last.
+		/// </summary>
+		public async Task<T> Shown<T>() where T : IMvxViewModel
+		{
+			await Presenter.Until(() => Presenter.Log.Contains("show " + typeof(T).Name));
+			var viewModel = Presenter.Last<T>();
+			await viewModel.InitializeTask.Task;
 			return viewModel;
 		}
 

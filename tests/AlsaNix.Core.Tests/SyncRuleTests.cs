@@ -10,13 +10,16 @@ using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.Network;
 using AlsaNix.Core.Services.Caregiver;
 using AlsaNix.Core.Services.Staff;
-using AlsaNix.Core.ViewModels;
 using Xunit;
 using Server = AlsaNix.Backend;
 
-namespace AlsaNix.Sync.Tests
+namespace AlsaNix.Core.Tests
 {
-	public class SyncTests
+	/// <summary>
+	/// The rules of the sync beside its job, which the view-level tests run: the order of its
+	/// steps, what the download deletes and asks for, and what the upload deletes or rolls back.
+	/// </summary>
+	public class SyncRuleTests
 	{
 		private const string SyncRoute = "?ALSANIXMobile/1_0/sync";
 
@@ -49,16 +52,10 @@ namespace AlsaNix.Sync.Tests
 		private static string[] Since(BackendApp app, int count) => app.Network.Requests.Skip(count).ToArray();
 
 		[Fact]
-		public async Task Sync_UploadsFinishedWorkThenDownloadsSavesAndConfirmsWithItsProgressTexts()
+		public async Task Sync_UploadsThenDownloadsThenConfirmsAndShowsEachStepInThatOrder()
 		{
 			using var app = new BackendApp();
 			await app.SignedInAndSynced();
-
-			Assert.Contains("GET " + SyncRoute + "&full", app.Network.Requests);
-			Assert.StartsWith("PUT " + SyncRoute + "&token=", app.Network.Requests.Last());
-			Assert.Equal(new long[] { 1, 2, 3, 4, 5 }, (await app.Local<Patient>()).Select(p => p.SpitexId).OrderBy(id => id));
-			Assert.Contains(await app.Local<Patient>(), p => p.Lastname == "Größ");
-			Assert.Equal(20, (await app.Local<Question>()).Count);
 			await FinishedWork(app);
 			var requests = app.Network.Requests.Length;
 			var texts = new List<string>();
@@ -69,60 +66,7 @@ namespace AlsaNix.Sync.Tests
 				texts.Where((text, i) => i == 0 || texts[i - 1] != text));
 			Assert.Equal(("", 1d), (sync.ErrorText.Value, sync.ProgressPercentage.Value));
 			Assert.Equal(new[] { "POST " + SyncRoute, "GET " + SyncRoute }, Since(app, requests).Take(2));
-			Assert.Equal(2, app.Presenter.Count("close SyncViewModel"));
-			var caregiver = Assert.Single(app.Server.Store.Table<Server.ContactPerson>(), c => c.Profession == "Bäcker");
-			Assert.Equal(("Müller", "Peter", 20001L), (caregiver.Prename, caregiver.Name, caregiver.PatientId));
-			var header = app.Server.Store.Table<Server.Answer>().OrderBy(a => a.Id).First();
-			Assert.Equal((0L, caregiver.ContactPersonId.ToString(), "2"), (header.FrageId, header.Wert, header.Extension4));
-		}
-
-		[Fact]
-		public async Task Sync_ClosesByItsStateAndAfterAnErrorOnlyOnCancel()
-		{
-			using var app = new BackendApp();
-			await app.SignedInAndSynced();
-			var log = app.Presenter.Log.ToList();
-			Assert.True(log.IndexOf("close SyncViewModel") < log.IndexOf("show MainViewModel"));
-
-			await app.Sync(SyncViewModel.State.AutoClose);
-			Assert.Equal(2, app.Presenter.Count("close SyncViewModel"));
-
-			app.Network.Answer = request => request.Method == HttpMethod.Get ? HttpStatusCode.InternalServerError : null;
-			var failed = await app.Sync();
-
-			Assert.Equal((app.Text("error_server"), true), (failed.ErrorText.Value, failed.CancelButtonVisible.Value));
-			Assert.Equal(2, app.Presenter.Count("close SyncViewModel"));
-			await failed.CancelCommand.ExecuteAsync();
-			Assert.Equal(3, app.Presenter.Count("close SyncViewModel"));
-
-			app.Network.Answer = null;
-			await app.Sync(SyncViewModel.State.OnLogout);
-			await app.Presenter.Until(() => app.Presenter.Log.Contains("show LoginViewModel"));
-			Assert.False((await app.Get<IStaffService>().TryGetCurrentUser()).IsValid);
-		}
-
-		[Fact]
-		public async Task Sync_OnAnExpiredTokenOpensTheReLoginPopupAndSyncsAgainAfterIt()
-		{
-			using var app = new BackendApp();
-			await app.SignedInAndSynced();
-			app.Server.Store.IssueToken(app.Server.Store.FindAccount("1001"), "test-device-0001");
-
-			var sync = await app.Sync();
-
-			Assert.Equal(app.Text("error_unauthorized"), sync.ErrorText.Value);
-			await app.Presenter.Until(() => app.Presenter.Log.Contains("show StaffLoginPopupViewModel"));
-			var popup = app.Presenter.Last<StaffLoginPopupViewModel>();
-			await popup.InitializeTask.Task;
-			await Task.Delay(100); // the popup's own attempt to log in with the fields as they were
-			Assert.Equal(("1001", false), (popup.StaffId.Value, popup.StaffIdVisible.Value));
-			popup.Password.Value = "anna1001";
-			await popup.LoginCommand.ExecuteAsync();
-
-			await app.Presenter.Until(() => app.Presenter.Count("close SyncViewModel") == 2);
-			Assert.Equal(new[] { "close StaffLoginPopupViewModel", "close SyncViewModel" }, app.Presenter.Log.Where(e => e.StartsWith("close")).TakeLast(2));
-			Assert.Equal("", sync.ErrorText.Value);
-			Assert.Equal(1001L, app.Server.Store.FindToken((await app.Get<IStaffService>().GetCurrentUser()).AccessToken).StaffId);
+			Assert.StartsWith("PUT " + SyncRoute + "&token=", app.Network.Requests.Last());
 		}
 
 		[Fact]
@@ -180,10 +124,11 @@ namespace AlsaNix.Sync.Tests
 		}
 
 		[Fact]
-		public async Task Download_AfterAConfirmationAsksOnlyForTheChanges()
+		public async Task Download_IsFullOnTheFirstStartAndAfterAConfirmationAsksOnlyForTheChanges()
 		{
 			using var app = new BackendApp();
 			await app.SignedInAndSynced();
+			Assert.Contains("GET " + SyncRoute + "&full", app.Network.Requests);
 			var staff = await app.Get<IStaffService>().GetCurrentUser();
 			var local = (await app.Local<Patient>()).Single(p => p.SpitexId == 2);
 			local.Lastname = "nur lokal";
