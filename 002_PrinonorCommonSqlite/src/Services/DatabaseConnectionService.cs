@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
 using SQLite;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Prinonor.Common.Sqlite.Services
 {
@@ -37,7 +38,7 @@ namespace Prinonor.Common.Sqlite.Services
 			public ConnectionEntry(SQLiteAsyncConnectionExt connection) => Connection = connection;
 		}
 
-		public DatabaseConnectionService([JetBrains.Annotations.NotNull] IDatabaseConfiguration databaseConfiguration)
+		public DatabaseConnectionService([NotNull] IDatabaseConfiguration databaseConfiguration)
 		{
 			SimpleContracts.RequiresNotNull(databaseConfiguration, nameof(databaseConfiguration));
 			_databaseConfiguration = databaseConfiguration;

@@ -36,7 +36,7 @@ namespace AlsaNix.Core.Preparer
                 case QuestionType.ShortFreeText:
                     return new List<IQuestionnaireEntryBlueprint> { new QuestionnaireTextInput.Blueprint() };
                 case QuestionType.TextInput:
-                    // Numeric areas reuse the text input with its flag set to true.
+                    // Text inputs reuse the text input with its multiline flag set to true.
                     return new List<IQuestionnaireEntryBlueprint> { new QuestionnaireTextInput.Blueprint(true) };
                 case QuestionType.Integer:
                     return new List<IQuestionnaireEntryBlueprint> { new QuestionnaireRadioButton.Blueprint() };

@@ -4,7 +4,7 @@ using AlsaNix.Core.Services.Questionnaire;
 namespace AlsaNix.Core.ViewModels.Questionnare
 {
     /// <summary>
-    /// One row of the form list: the form, its state and the text shown for it.
+    /// One row of the form list: the form and its state.
     /// </summary>
     public class SelectableFormViewModel
     {
@@ -16,10 +16,5 @@ namespace AlsaNix.Core.ViewModels.Questionnare
         public SelectableForm Form { get; }
 
         public FormState State => Form.State;
-
-        /// <summary>
-        /// Gives, for example, "Assessment (MDS) 3".
-        /// </summary>
-        public string DisplayName => $"{Form.FormTypeName} ({Form.FormTypeAbbreviation}) {Form.Position}";
     }
 }

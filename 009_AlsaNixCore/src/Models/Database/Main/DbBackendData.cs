@@ -1,10 +1,11 @@
 using Prinonor.Common.Mono;
 using AlsaNix.Core.Models.Network;
 using SQLite;
+using PreserveAttribute = Prinonor.Common.Mono.PreserveAttribute;
 
 namespace AlsaNix.Core.Models.Database.Main
 {
-    [Prinonor.Common.Mono.Preserve(AllMembers = true)]
+    [Preserve(AllMembers = true)]
     public class DbBackendData
     {
         /// <summary>
