@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -32,10 +31,6 @@ namespace Android.App
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ApplicationAttribute : Attribute
 	{
-		public string Label { get; set; }
-		public string Icon { get; set; }
-		public string Theme { get; set; }
-		public bool AllowBackup { get; set; }
 	}
 
 	public class Application : Context
@@ -63,8 +58,6 @@ namespace Android.App
 			}
 		}
 
-		public static SynchronizationContext SynchronizationContext => Looper.MainLooper.SynchronizationContext;
-
 		public virtual void OnCreate()
 		{
 		}
@@ -87,14 +80,6 @@ namespace Android.App
 		internal const int Resumed = 3;
 		private Window _window;
 
-		public Activity()
-		{
-		}
-
-		protected Activity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public Intent Intent { get; set; }
 
 		public Application Application => Application.Context as Application;
@@ -106,8 +91,6 @@ namespace Android.App
 		public string Title { get; set; }
 
 		public bool IsFinishing { get; private set; }
-
-		public bool IsDestroyed { get; private set; }
 
 		public LayoutInflater LayoutInflater => LayoutInflater.From(this);
 
@@ -160,10 +143,6 @@ namespace Android.App
 		{
 		}
 
-		protected virtual void OnPause()
-		{
-		}
-
 		protected virtual void OnStop()
 		{
 		}
@@ -206,7 +185,6 @@ namespace Android.App
 		internal void PerformPause()
 		{
 			DispatchFragments(3);
-			OnPause();
 			State = Started;
 		}
 
@@ -222,7 +200,6 @@ namespace Android.App
 			DispatchFragments(0);
 			OnDestroy();
 			State = 0;
-			IsDestroyed = true;
 			Dialog.ForgetOwnedBy(this);
 		}
 
@@ -385,19 +362,11 @@ namespace Android.App
 		private IDialogInterfaceOnDismissListener _dismissListener;
 		private bool _created;
 
-		public Dialog(Context context) : this(context, 0)
-		{
-		}
-
-		public Dialog(Context context, int themeResId)
+		public Dialog(Context context)
 		{
 			Context = context;
 			OwnerActivity = context as Activity;
 			Window = new Window(context);
-		}
-
-		protected Dialog(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
 		}
 
 		public static IReadOnlyList<Dialog> Showing
@@ -422,7 +391,6 @@ namespace Android.App
 		public View ContentView => Window.Content.GetChildAt(0);
 
 		public event EventHandler CancelEvent;
-		public event EventHandler DismissEvent;
 
 		public virtual void SetTitle(string title) => Title = title;
 
@@ -479,7 +447,6 @@ namespace Android.App
 			IsShowing = false;
 			lock (ShowingDialogs)
 				ShowingDialogs.Remove(this);
-			DismissEvent?.Invoke(this, EventArgs.Empty);
 			_dismissListener?.OnDismiss(this);
 		}
 
@@ -522,7 +489,7 @@ namespace Android.App
 
 		public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : base(context)
 		{
-			mTimePicker = new TimePicker(context) { Is24HourView = is24HourView };
+			mTimePicker = new TimePicker(context);
 			mTimePicker.SetTime(hourOfDay, minute);
 			SetContentView(mTimePicker);
 			SetButton((int)DialogButtonType.Positive, "OK", (sender, e) => callBack?.Invoke(this, new TimeSetEventArgs(mTimePicker.Hour, mTimePicker.Minute)));

@@ -15,7 +15,6 @@ using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
-using Android.Views;
 using Android.Views.InputMethods;
 
 namespace Android.Content
@@ -23,7 +22,6 @@ namespace Android.Content
 	public abstract class Context : Java.Lang.Object
 	{
 		public const string InputMethodService = "input_method";
-		public const string LayoutInflaterService = "layout_inflater";
 
 		private static readonly InputMethodManager InputMethods = new InputMethodManager();
 
@@ -48,17 +46,12 @@ namespace Android.Content
 		public virtual Java.Lang.Object GetSystemService(string name) => name switch
 		{
 			InputMethodService => InputMethods,
-			LayoutInflaterService => LayoutInflater.From(this),
 			_ => null
 		};
 
 		public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs) => new TypedArray(Resources, set, attrs);
 
-		public string GetString(int resId) => Resources.GetString(resId);
-
 		public virtual void StartActivity(Intent intent) => Android.App.ActivityHost.StartActivity(intent);
-
-		public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 	}
 
 	public class ContentResolver : Java.Lang.Object
@@ -69,18 +62,12 @@ namespace Android.Content
 	public enum ActivityFlags
 	{
 		ClearTask = 0x8000,
-		ClearTop = 0x4000000,
 		NewTask = 0x10000000,
-		SingleTop = 0x20000000,
 		NoHistory = 0x40000000
 	}
 
 	public class Intent : Java.Lang.Object
 	{
-		public Intent()
-		{
-		}
-
 		public Intent(Context packageContext, Type type) => ComponentType = type;
 
 		/// <summary>
@@ -92,33 +79,15 @@ namespace Android.Content
 
 		public Bundle Extras { get; private set; }
 
-		public Intent SetClass(Context packageContext, Type type)
-		{
-			ComponentType = type;
-			return this;
-		}
-
 		public Intent AddFlags(ActivityFlags flags)
 		{
 			Flags |= flags;
 			return this;
 		}
 
-		public bool HasExtra(string name) => Extras?.ContainsKey(name) ?? false;
-
-		public Intent PutExtras(Bundle extras) => With(b => b.PutAll(extras));
-
-		public Intent PutExtra(string name, string value) => With(b => b.PutString(name, value));
-
 		public Intent PutExtra(string name, int value) => With(b => b.PutInt(name, value));
 
-		public Intent PutExtra(string name, bool value) => With(b => b.PutBoolean(name, value));
-
-		public string GetStringExtra(string name) => Extras?.GetString(name);
-
 		public int GetIntExtra(string name, int defaultValue) => Extras?.GetInt(name, defaultValue) ?? defaultValue;
-
-		public bool GetBooleanExtra(string name, bool defaultValue) => Extras?.GetBoolean(name, defaultValue) ?? defaultValue;
 
 		private Intent With(Action<Bundle> put)
 		{
@@ -163,23 +132,17 @@ namespace Android.Content.PM
 	[Flags]
 	public enum PackageInfoFlags
 	{
-		Activities = 1,
-		MetaData = 128
+		Activities = 1
 	}
 
 	public enum ScreenOrientation
 	{
-		Unspecified = -1,
-		Landscape = 0,
-		Portrait = 1,
 		Sensor = 4
 	}
 
 	[Flags]
 	public enum ConfigChanges
 	{
-		Locale = 0x4,
-		Keyboard = 0x10,
 		KeyboardHidden = 0x20,
 		Orientation = 0x80,
 		ScreenSize = 0x400
@@ -190,7 +153,6 @@ namespace Android.Content.PM
 		public string PackageName { get; set; }
 		public string VersionName { get; set; }
 		public int VersionCode { get; set; }
-		public long LongVersionCode => VersionCode;
 	}
 
 	/// <summary>
@@ -344,8 +306,6 @@ namespace Android.Content.Res
 
 		public string GetResourceTypeName(int resid) => NameOf(resid).Type;
 
-		public string GetString(int id) => Value("string", id);
-
 		public float GetDimension(int id) => ParseDimension(Value("dimen", id));
 
 		public int GetDimensionPixelSize(int id)
@@ -367,7 +327,7 @@ namespace Android.Content.Res
 		{
 			var (type, name) = NameOf(id);
 			if (type == "color" && _values.ContainsKey(("color", name)))
-				return ColorStateList.ValueOf(GetColor(id));
+				return new ColorStateList(GetColor(id));
 			var items = GetXml(id).Root.Elements("item").ToList();
 			var item = items.FirstOrDefault(i => !i.Attributes().Any(a => a.Name.LocalName.StartsWith("state_"))) ?? items.LastOrDefault();
 			XNamespace android = XmlAttributeSet.AndroidNamespace;
@@ -377,16 +337,12 @@ namespace Android.Content.Res
 		public Drawable GetDrawable(int id)
 		{
 			var (type, name) = NameOf(id);
-			if (type == "color")
-				return new Drawable(id, -1, -1);
-			var file = GetFilePath(id);
-			if (!file.EndsWith(".xml"))
-				return new Drawable(id, -1, -1);
+			if (type == "color" || !GetFilePath(id).EndsWith(".xml"))
+				return new Drawable(-1);
 			var root = GetXml(id).Root;
 			var size = root.Name.LocalName == "shape" ? root.Element("size") : root;
 			XNamespace android = XmlAttributeSet.AndroidNamespace;
-			int Size(string attribute) => size?.Attribute(android + attribute) is XAttribute a ? (int)ParseDimension(ResolveText(a.Value)) : -1;
-			return new Drawable(id, Size("width"), Size("height"));
+			return new Drawable(size?.Attribute(android + "height") is XAttribute a ? (int)ParseDimension(ResolveText(a.Value)) : -1);
 		}
 
 		/// <summary>
@@ -561,8 +517,6 @@ namespace Android.Content.Res
 		public ColorStateList(int defaultColor) => DefaultColor = defaultColor;
 
 		public int DefaultColor { get; }
-
-		public static ColorStateList ValueOf(Color color) => new ColorStateList(color);
 	}
 }
 
@@ -573,8 +527,6 @@ namespace Android.Graphics
 		private readonly int _argb;
 
 		public Color(int argb) => _argb = argb;
-
-		public int ToArgb() => _argb;
 
 		/// <summary>
 		/// "#RGB", "#ARGB", "#RRGGBB" or "#AARRGGBB".
@@ -595,18 +547,7 @@ namespace Android.Graphics
 
 	public class Rect : Java.Lang.Object
 	{
-		public int Left { get; set; }
-		public int Top { get; set; }
-		public int Right { get; set; }
 		public int Bottom { get; set; }
-
-		public void Set(int left, int top, int right, int bottom)
-		{
-			Left = left;
-			Top = top;
-			Right = right;
-			Bottom = bottom;
-		}
 	}
 
 	public class Canvas : Java.Lang.Object
@@ -617,28 +558,24 @@ namespace Android.Graphics
 namespace Android.Graphics.Drawables
 {
 	/// <summary>
-	/// A drawable resource: its id, its size as the file gives it (-1 when none) and its tint.
+	/// A drawable resource: its height as the file gives it (-1 when none). Bounds and tint are not kept,
+	/// as nothing is drawn.
 	/// </summary>
 	public class Drawable : Java.Lang.Object
 	{
-		public Drawable(int resourceId, int intrinsicWidth, int intrinsicHeight)
-		{
-			ResourceId = resourceId;
-			IntrinsicWidth = intrinsicWidth;
-			IntrinsicHeight = intrinsicHeight;
-		}
+		public Drawable(int intrinsicHeight) => IntrinsicHeight = intrinsicHeight;
 
-		public int ResourceId { get; }
-		public int IntrinsicWidth { get; }
 		public int IntrinsicHeight { get; }
-		public Rect Bounds { get; } = new Rect();
-		public int? TintColor { get; private set; }
 
 		public virtual Drawable Mutate() => this;
 
-		public void SetBounds(int left, int top, int right, int bottom) => Bounds.Set(left, top, right, bottom);
+		public void SetBounds(int left, int top, int right, int bottom)
+		{
+		}
 
-		public virtual void SetTint(int tintColor) => TintColor = tintColor;
+		public virtual void SetTint(int tintColor)
+		{
+		}
 
 		public virtual void Draw(Canvas canvas)
 		{

@@ -17,14 +17,6 @@ namespace AndroidX.Fragment.App
 	{
 		private FragmentManager _fragmentManager;
 
-		public FragmentActivity()
-		{
-		}
-
-		protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public FragmentManager SupportFragmentManager => _fragmentManager ??= new FragmentManager(this, null);
 
 		/// <summary>
@@ -65,9 +57,6 @@ namespace AndroidX.Fragment.App
 		public View View { get; internal set; }
 		public string Tag { get; internal set; }
 		public int Id { get; internal set; }
-		public Bundle Arguments { get; set; }
-		public bool IsAdded => FragmentManager?.IsAdded(this) ?? false;
-		public bool IsResumed => State == Resumed;
 		public LayoutInflater LayoutInflater => LayoutInflater.From(Activity);
 
 		internal int State { get; set; }
@@ -76,10 +65,6 @@ namespace AndroidX.Fragment.App
 		public FragmentActivity RequireActivity() => Activity ?? throw new InvalidOperationException($"Fragment {this} not attached to an activity.");
 
 		public Context RequireContext() => RequireActivity();
-
-		public virtual void OnAttach(Context context)
-		{
-		}
 
 		public virtual void OnCreate(Bundle savedInstanceState)
 		{
@@ -91,19 +76,11 @@ namespace AndroidX.Fragment.App
 		{
 		}
 
-		public virtual void OnActivityCreated(Bundle savedInstanceState)
-		{
-		}
-
 		public virtual void OnStart()
 		{
 		}
 
 		public virtual void OnResume()
-		{
-		}
-
-		public virtual void OnPause()
 		{
 		}
 
@@ -116,10 +93,6 @@ namespace AndroidX.Fragment.App
 		}
 
 		public virtual void OnDestroy()
-		{
-		}
-
-		public virtual void OnDetach()
 		{
 		}
 	}
@@ -143,7 +116,6 @@ namespace AndroidX.Fragment.App
 
 		public Dialog Dialog { get; internal set; }
 		public bool Cancelable { get; set; } = true;
-		public bool ShowsDialog { get; set; } = true;
 
 		public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(RequireContext());
 
@@ -172,8 +144,6 @@ namespace AndroidX.Fragment.App
 			FragmentManager?.BeginTransaction().Remove(this).Commit();
 		}
 
-		public virtual void DismissAllowingStateLoss() => Dismiss();
-
 		internal void DropDialog()
 		{
 			_dismissed = true;
@@ -192,13 +162,7 @@ namespace AndroidX.Fragment.App
 		internal bool OnBackStack { get; private set; }
 		internal string Name { get; private set; }
 
-		public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
-
-		public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
-
-		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => With(new Op(OpKind.Add, fragment, containerViewId, tag));
-
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
+		public FragmentTransaction Add(Fragment fragment, string tag) => With(new Op(OpKind.Add, fragment, 0, tag));
 
 		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) => With(new Op(OpKind.Replace, fragment, containerViewId, tag));
 
@@ -224,10 +188,6 @@ namespace AndroidX.Fragment.App
 			_manager.Enqueue(this);
 			return -1;
 		}
-
-		public int CommitAllowingStateLoss() => Commit();
-
-		public void CommitNow() => _manager.Execute(this);
 
 		private FragmentTransaction With(Op op)
 		{
@@ -295,13 +255,7 @@ namespace AndroidX.Fragment.App
 
 		public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
-		public Fragment FindFragmentById(int id) => _added.LastOrDefault(f => f.Id == id) ?? _active.LastOrDefault(f => f.Id == id);
-
-		public Fragment FindFragmentByTag(string tag) => _added.LastOrDefault(f => f.Tag == tag) ?? _active.LastOrDefault(f => f.Tag == tag);
-
 		public void PopBackStack() => Enqueue(() => PopBackStackImmediate());
-
-		public void PopBackStack(string name, int flags) => Enqueue(() => PopBackStackImmediate(name, flags));
 
 		public bool PopBackStackImmediate() => PopBackStackImmediate(null, 0);
 
@@ -345,8 +299,6 @@ namespace AndroidX.Fragment.App
 			}
 			return any;
 		}
-
-		internal bool IsAdded(Fragment fragment) => _added.Contains(fragment);
 
 		internal void Enqueue(FragmentTransaction transaction) => Enqueue(() => Execute(transaction));
 
@@ -439,7 +391,6 @@ namespace AndroidX.Fragment.App
 				switch (fragment.State)
 				{
 					case 0:
-						fragment.OnAttach(Host);
 						fragment.OnCreate(null);
 						break;
 					case Fragment.Created:
@@ -461,9 +412,6 @@ namespace AndroidX.Fragment.App
 				fragment.ChildFragmentManagerOrNull?.DispatchState(fragment.State - 1);
 				switch (fragment.State)
 				{
-					case Fragment.Resumed:
-						fragment.OnPause();
-						break;
 					case Fragment.Started:
 						fragment.OnStop();
 						break;
@@ -473,9 +421,8 @@ namespace AndroidX.Fragment.App
 						fragment.View = null;
 						(fragment as DialogFragment)?.DropDialog();
 						break;
-					default:
+					case Fragment.Created:
 						fragment.OnDestroy();
-						fragment.OnDetach();
 						break;
 				}
 				fragment.State--;
@@ -485,9 +432,9 @@ namespace AndroidX.Fragment.App
 		private void CreateView(Fragment fragment)
 		{
 			var dialogFragment = fragment as DialogFragment;
-			if (dialogFragment?.ShowsDialog == true)
+			if (dialogFragment != null)
 				dialogFragment.Dialog = dialogFragment.OnCreateDialog(null);
-			var container = dialogFragment?.ShowsDialog == true || fragment.Id == 0 ? null
+			var container = dialogFragment != null || fragment.Id == 0 ? null
 				: (Parent?.View ?? Host.Window.DecorView).FindViewById(fragment.Id) as ViewGroup
 				?? throw new InvalidOperationException($"No view found for id 0x{fragment.Id:x} ({fragment.Resources.GetResourceEntryName(fragment.Id)}) for fragment {fragment.GetType().Name}");
 			var view = fragment.OnCreateView(fragment.LayoutInflater, container, null);
@@ -500,7 +447,6 @@ namespace AndroidX.Fragment.App
 					container?.AddView(view);
 				fragment.OnViewCreated(view, null);
 			}
-			fragment.OnActivityCreated(null);
 			if (dialogFragment?.Dialog == null)
 				return;
 			dialogFragment.Dialog.SetCancelable(dialogFragment.Cancelable);
@@ -516,29 +462,11 @@ namespace AndroidX.AppCompat.App
 
 	public class AppCompatActivity : FragmentActivity
 	{
-		public AppCompatActivity()
-		{
-		}
-
-		protected AppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 	}
 
 	public abstract class AppCompatDelegate : Java.Lang.Object
 	{
 		public static bool CompatVectorFromResourcesEnabled { get; set; }
-	}
-
-	public class AppCompatDialogFragment : DialogFragment
-	{
-		public AppCompatDialogFragment()
-		{
-		}
-
-		protected AppCompatDialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 	}
 
 	/// <summary>
@@ -591,8 +519,6 @@ namespace AndroidX.AppCompat.App
 			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => With(d => d.SetButton((int)DialogButtonType.Positive, text, handler));
 
 			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => With(d => d.SetButton((int)DialogButtonType.Negative, text, handler));
-
-			public Builder SetCancelable(bool cancelable) => With(d => d.SetCancelable(cancelable));
 
 			public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => With(d => d.SetOnCancelListener(listener));
 

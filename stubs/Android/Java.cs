@@ -8,9 +8,7 @@ namespace Android.Runtime
 {
 	public enum JniHandleOwnership
 	{
-		DoNotTransfer = 0,
-		TransferLocalRef = 1,
-		TransferGlobalRef = 2
+		DoNotTransfer = 0
 	}
 
 	/// <summary>
@@ -37,8 +35,6 @@ namespace Java.Lang
 		{
 		}
 
-		public IntPtr Handle => IntPtr.Zero;
-
 		public Class Class => new Class(GetType());
 
 		public void Dispose()
@@ -61,8 +57,6 @@ namespace Java.Lang
 
 		internal Class(Type type) => _type = type;
 
-		public string Name => _type.FullName;
-
 		public Class Superclass => _type.BaseType == null ? null : new Class(_type.BaseType);
 
 		public Reflect.Field GetDeclaredField(string name)
@@ -70,11 +64,6 @@ namespace Java.Lang
 			var field = _type.GetField(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 			return field == null ? throw new NoSuchFieldException(name) : new Reflect.Field(field);
 		}
-	}
-
-	public static class JavaSystem
-	{
-		public static long CurrentTimeMillis() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 	}
 
 	public class Throwable : System.Exception
@@ -118,8 +107,6 @@ namespace Java.Lang.Reflect
 		/// A non-public field can be read only after this is set.
 		/// </summary>
 		public bool Accessible { get; set; }
-
-		public string Name => _field.Name;
 
 		public Java.Lang.Object Get(Java.Lang.Object obj)
 		{

@@ -27,31 +27,11 @@ namespace Android.OS
 		{
 		}
 
-		public Bundle(Bundle bundle) => PutAll(bundle);
-
-		public bool ContainsKey(string key) => _values.ContainsKey(key);
-
 		public object Get(string key) => _values.TryGetValue(key, out var value) ? value : null;
-
-		public void Remove(string key) => _values.Remove(key);
-
-		public void PutAll(Bundle bundle)
-		{
-			foreach (var pair in bundle?._values ?? new Dictionary<string, object>())
-				_values[pair.Key] = pair.Value;
-		}
-
-		public void PutString(string key, string value) => _values[key] = value;
-
-		public string GetString(string key) => Get(key) as string;
 
 		public void PutInt(string key, int value) => _values[key] = value;
 
 		public int GetInt(string key, int defaultValue = 0) => Get(key) is int value ? value : defaultValue;
-
-		public void PutBoolean(string key, bool value) => _values[key] = value;
-
-		public bool GetBoolean(string key, bool defaultValue = false) => Get(key) is bool value ? value : defaultValue;
 	}
 
 	public enum BuildVersionCodes
@@ -70,16 +50,13 @@ namespace Android.OS
 		public static class VERSION
 		{
 			public static BuildVersionCodes SdkInt => BuildVersionCodes.Q;
-
-			public static string Release => "10";
 		}
 	}
 
 	/// <summary>
 	/// The app's main thread. The host starts it with <see cref="PrepareMainLooper"/> at boot; until then
 	/// posted work runs at once on the caller's thread, so plain tests need no thread. An exception that
-	/// escapes posted work (on Android it would end the app) is written to the log as AndroidRuntime and
-	/// raised as <see cref="UncaughtException"/>.
+	/// escapes posted work (on Android it would end the app) is written to the log as AndroidRuntime.
 	/// </summary>
 	public sealed class Looper : Java.Lang.Object
 	{
@@ -106,8 +83,6 @@ namespace Android.OS
 		public bool IsCurrentThread => _thread == null || Thread.CurrentThread == _thread;
 
 		public SynchronizationContext SynchronizationContext { get; }
-
-		public event EventHandler<UnhandledExceptionEventArgs> UncaughtException;
 
 		public void Post(Action action)
 		{
@@ -192,7 +167,6 @@ namespace Android.OS
 				catch (Exception e)
 				{
 					Android.Util.Log.Error("AndroidRuntime", "FATAL EXCEPTION: main\n" + e);
-					UncaughtException?.Invoke(this, new UnhandledExceptionEventArgs(e, false));
 				}
 				finally
 				{
@@ -229,20 +203,16 @@ namespace Android.Util
 		Debug = 3,
 		Info = 4,
 		Warn = 5,
-		Error = 6,
-		Assert = 7
+		Error = 6
 	}
 
 	/// <summary>
-	/// The system log: the newest 5000 records are kept in memory, and echoed to <see cref="Output"/>
-	/// when one is set.
+	/// The system log: the newest 5000 records are kept in memory.
 	/// </summary>
 	public static class Log
 	{
 		private const int MaxRecords = 5000;
 		private static readonly List<Record> Records = new List<Record>();
-
-		public static TextWriter Output { get; set; }
 
 		public static IReadOnlyList<Record> Entries
 		{
@@ -271,7 +241,6 @@ namespace Android.Util
 				Records.Add(record);
 				if (Records.Count > MaxRecords)
 					Records.RemoveRange(0, Records.Count - MaxRecords);
-				Output?.WriteLine(record);
 			}
 			return msg?.Length ?? 0;
 		}
@@ -301,7 +270,6 @@ namespace Android.Util
 	public interface IAttributeSet
 	{
 		int AttributeCount { get; }
-		string IdAttribute { get; }
 		string PositionDescription { get; }
 		string GetAttributeName(int index);
 		string GetAttributeNamespace(int index);
@@ -312,7 +280,7 @@ namespace Android.Util
 	}
 
 	/// <summary>
-	/// Keeps every attribute of a layout element as written, e.g. <c>attrs["local:MvxBind"]</c> or
+	/// Keeps every attribute of a layout element as written, e.g.
 	/// <c>attrs.GetAttributeValue(XmlAttributeSet.AppNamespace, "MvxBind")</c>.
 	/// </summary>
 	public class XmlAttributeSet : Java.Lang.Object, IAttributeSet
@@ -321,38 +289,17 @@ namespace Android.Util
 		public const string AppNamespace = "http://schemas.android.com/apk/res-auto";
 
 		private readonly List<XAttribute> _attributes;
-		private readonly XElement _element;
 
 		public XmlAttributeSet(XElement element, string file)
 		{
-			_element = element;
 			_attributes = element.Attributes().Where(a => !a.IsNamespaceDeclaration).ToList();
 			var line = ((IXmlLineInfo)element).HasLineInfo() ? " line " + ((IXmlLineInfo)element).LineNumber : "";
 			PositionDescription = $"{file}{line}: <{element.Name.LocalName}>";
 		}
 
-		public string ElementName => _element.Name.LocalName;
-
 		public int AttributeCount => _attributes.Count;
 
-		public string IdAttribute => GetAttributeValue(AndroidNamespace, "id");
-
 		public string PositionDescription { get; }
-
-		/// <summary>
-		/// By the name as written ("local:MvxBind") or by its local name ("MvxBind").
-		/// </summary>
-		public string this[string name]
-		{
-			get
-			{
-				var colon = name.IndexOf(':');
-				if (colon < 0)
-					return GetAttributeValue(null, name);
-				var uri = _element.GetNamespaceOfPrefix(name.Substring(0, colon))?.NamespaceName;
-				return uri == null ? null : GetAttributeValue(uri, name.Substring(colon + 1));
-			}
-		}
 
 		public string GetAttributeName(int index) => _attributes[index].Name.LocalName;
 

@@ -1,6 +1,6 @@
 // Stand-in for the Android host (there is no Android here): AndroidX's RecyclerView. Nothing is measured:
 // the rows of one screen (RowsOnScreen from FirstVisiblePosition) are made by the adapter and kept as
-// children, rebound on every change the adapter reports. Decorations are kept but not drawn.
+// children, rebound on every change the adapter reports. Decorations are not drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,6 @@ namespace AndroidX.RecyclerView.Widget
 	public class RecyclerView : ViewGroup
 	{
 		private readonly List<ViewHolder> _holders = new List<ViewHolder>();
-		private readonly List<ItemDecoration> _decorations = new List<ItemDecoration>();
 		private Adapter _adapter;
 		private LayoutManager _layoutManager;
 
@@ -38,18 +37,12 @@ namespace AndroidX.RecyclerView.Widget
 				_layoutManager = manager.Split('.').Last() == nameof(LinearLayoutManager) ? new LinearLayoutManager(context) : throw new InflateException("Unknown layout manager " + manager);
 		}
 
-		protected RecyclerView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		/// <summary>
 		/// How many rows one screen shows.
 		/// </summary>
 		public static int RowsOnScreen { get; set; } = 50;
 
 		public int FirstVisiblePosition { get; private set; }
-
-		public int ItemDecorationCount => _decorations.Count;
 
 		public virtual Adapter GetAdapter() => _adapter;
 
@@ -67,11 +60,9 @@ namespace AndroidX.RecyclerView.Widget
 
 		public LayoutManager GetLayoutManager() => _layoutManager;
 
-		public void SetLayoutManager(LayoutManager layout) => _layoutManager = layout;
-
-		public void AddItemDecoration(ItemDecoration decor) => _decorations.Add(decor);
-
-		public ItemDecoration GetItemDecorationAt(int index) => _decorations[index];
+		public void AddItemDecoration(ItemDecoration decor)
+		{
+		}
 
 		/// <summary>
 		/// Brings the row at the position onto the screen.
@@ -136,21 +127,11 @@ namespace AndroidX.RecyclerView.Widget
 
 		public abstract class Adapter : Java.Lang.Object
 		{
-			protected Adapter()
-			{
-			}
-
-			protected Adapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-			{
-			}
-
 			internal RecyclerView Owner { get; set; }
 
 			public abstract int ItemCount { get; }
 
 			public virtual int GetItemViewType(int position) => 0;
-
-			public virtual long GetItemId(int position) => NoPosition;
 
 			public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
 
@@ -161,33 +142,14 @@ namespace AndroidX.RecyclerView.Widget
 			}
 
 			public void NotifyDataSetChanged() => Owner?.Relayout();
-
-			public void NotifyItemChanged(int position) => Owner?.Relayout();
-
-			public void NotifyItemInserted(int position) => Owner?.Relayout();
-
-			public void NotifyItemRemoved(int position) => Owner?.Relayout();
-
-			public void NotifyItemMoved(int fromPosition, int toPosition) => Owner?.Relayout();
-
-			public void NotifyItemRangeChanged(int positionStart, int itemCount) => Owner?.Relayout();
-
-			public void NotifyItemRangeInserted(int positionStart, int itemCount) => Owner?.Relayout();
-
-			public void NotifyItemRangeRemoved(int positionStart, int itemCount) => Owner?.Relayout();
 		}
 
 		public abstract class ViewHolder : Java.Lang.Object
 		{
 			protected ViewHolder(View itemView) => ItemView = itemView;
 
-			protected ViewHolder(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-			{
-			}
-
 			public View ItemView { get; set; }
 			public int AdapterPosition { get; internal set; } = NoPosition;
-			public int LayoutPosition => AdapterPosition;
 			public int ItemViewType { get; internal set; }
 		}
 
@@ -204,10 +166,6 @@ namespace AndroidX.RecyclerView.Widget
 			public virtual void OnDraw(Canvas c, RecyclerView parent, State state)
 			{
 			}
-
-			public virtual void OnDrawOver(Canvas c, RecyclerView parent, State state)
-			{
-			}
 		}
 
 		public class State : Java.Lang.Object
@@ -221,26 +179,14 @@ namespace AndroidX.RecyclerView.Widget
 			}
 
 			public int ViewAdapterPosition { get; internal set; } = NoPosition;
-			public int ViewLayoutPosition => ViewAdapterPosition;
 		}
 	}
 
 	public class LinearLayoutManager : RecyclerView.LayoutManager
 	{
-		public const int Horizontal = 0;
-		public const int Vertical = 1;
-
-		public LinearLayoutManager(Context context) : this(context, Vertical, false)
+		public LinearLayoutManager(Context context)
 		{
 		}
-
-		public LinearLayoutManager(Context context, int orientation, bool reverseLayout)
-		{
-			Orientation = orientation;
-			ReverseLayout = reverseLayout;
-		}
-
-		public int Orientation { get; set; }
 
 		/// <summary>
 		/// Kept only: rows stay in adapter order among the children.
@@ -250,15 +196,8 @@ namespace AndroidX.RecyclerView.Widget
 
 	public class DividerItemDecoration : RecyclerView.ItemDecoration
 	{
-		public const int Horizontal = 0;
-		public const int Vertical = 1;
-
-		public DividerItemDecoration(Context context, int orientation) => Orientation = orientation;
-
-		public int Orientation { get; }
-
-		public Android.Graphics.Drawables.Drawable Drawable { get; private set; }
-
-		public void SetDrawable(Android.Graphics.Drawables.Drawable drawable) => Drawable = drawable;
+		public DividerItemDecoration(Context context, int orientation)
+		{
+		}
 	}
 }

@@ -19,9 +19,8 @@ namespace Serilog
 		/// <summary>
 		/// Writes events to the Android log, tagged with their SourceContext.
 		/// </summary>
-		public static LoggerConfiguration AndroidLog(this LoggerSinkConfiguration sinkConfiguration, LogEventLevel restrictedToMinimumLevel = LogEventLevel.Verbose,
-			string outputTemplate = "{Message:lj}{NewLine}{Exception}", IFormatProvider formatProvider = null) =>
-			sinkConfiguration.Sink(new AndroidLogSink(new MessageTemplateTextFormatter(outputTemplate, formatProvider)), restrictedToMinimumLevel);
+		public static LoggerConfiguration AndroidLog(this LoggerSinkConfiguration sinkConfiguration) =>
+			sinkConfiguration.Sink(new AndroidLogSink(new MessageTemplateTextFormatter("{Message:lj}{NewLine}{Exception}")));
 
 		private sealed class AndroidLogSink : ILogEventSink
 		{

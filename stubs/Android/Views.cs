@@ -44,7 +44,7 @@ namespace Android.Views
 		}
 
 		/// <summary>
-		/// Takes the common attributes of a layout element (id, visibility, enabled, focusable) and keeps
+		/// Takes the common attributes of a layout element (id, visibility, enabled) and keeps
 		/// all of them in <see cref="Attributes"/>.
 		/// </summary>
 		public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context)
@@ -61,7 +61,6 @@ namespace Android.Views
 				_ => ViewStates.Visible
 			};
 			Enabled = attrs.GetAttributeBooleanValue(XmlAttributeSet.AndroidNamespace, "enabled", true);
-			Focusable = attrs.GetAttributeBooleanValue(XmlAttributeSet.AndroidNamespace, "focusable", true);
 		}
 
 		protected View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -78,7 +77,6 @@ namespace Android.Views
 		public int Id { get; set; } = NoId;
 		public virtual ViewStates Visibility { get; set; }
 		public virtual bool Enabled { get; set; } = true;
-		public bool Focusable { get; set; } = true;
 		public IViewParent Parent { get; internal set; }
 		public ViewGroup.LayoutParams LayoutParameters { get; set; }
 		public float TranslationY { get; set; }
@@ -95,8 +93,6 @@ namespace Android.Views
 
 		public IBinder WindowToken => (RootView as Window.DecorFrame)?.Window.Token;
 
-		public bool IsFocused => (RootView as Window.DecorFrame)?.Window.CurrentFocus == this;
-
 		public event EventHandler Click;
 		public event EventHandler<LongClickEventArgs> LongClick;
 
@@ -108,12 +104,6 @@ namespace Android.Views
 				return false;
 			decor.Window.CurrentFocus = this;
 			return true;
-		}
-
-		public void ClearFocus()
-		{
-			if (IsFocused)
-				((Window.DecorFrame)RootView).Window.CurrentFocus = null;
 		}
 
 		/// <summary>
@@ -147,13 +137,6 @@ namespace Android.Views
 		public View FindViewById(int id) => id == NoId ? null : FindViewTraversal(id);
 
 		internal virtual View FindViewTraversal(int id) => Id == id ? this : null;
-
-		/// <summary>
-		/// Called by the inflater once the view's children from the layout file are added.
-		/// </summary>
-		protected internal virtual void OnFinishInflate()
-		{
-		}
 
 		protected Resources Res => Context?.Resources ?? Resources.Shared;
 
@@ -189,10 +172,6 @@ namespace Android.Views
 		}
 
 		protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
-		{
-		}
-
-		protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -236,12 +215,7 @@ namespace Android.Views
 
 			public LayoutParams(int width, int height)
 			{
-				Width = width;
-				Height = height;
 			}
-
-			public int Width { get; set; }
-			public int Height { get; set; }
 		}
 
 		public class MarginLayoutParams : LayoutParams
@@ -250,9 +224,6 @@ namespace Android.Views
 			{
 			}
 
-			public int LeftMargin { get; set; }
-			public int TopMargin { get; set; }
-			public int RightMargin { get; set; }
 			public int BottomMargin { get; set; }
 		}
 	}
@@ -318,8 +289,6 @@ namespace Android.Views
 		/// </summary>
 		public Action<View, IAttributeSet> ViewInflated { get; set; }
 
-		public virtual LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext) { ViewInflated = ViewInflated };
-
 		public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
 		public virtual View Inflate(int resource, ViewGroup root, bool attachToRoot)
@@ -377,7 +346,6 @@ namespace Android.Views
 			}
 			if (element.HasElements)
 				AddChildren(element, view as ViewGroup ?? throw new InflateException($"{attrs.PositionDescription}: only a ViewGroup can hold views"), file);
-			view.OnFinishInflate();
 			ViewInflated?.Invoke(view, attrs);
 			return view;
 		}
@@ -541,23 +509,21 @@ namespace Android.Views
 		private readonly float _x;
 		private readonly float _y;
 
-		private MotionEvent(long downTime, long eventTime, MotionEventActions action, float x, float y)
+		private MotionEvent(long eventTime, MotionEventActions action, float x, float y)
 		{
-			DownTime = downTime;
 			EventTime = eventTime;
 			Action = action;
 			_x = x;
 			_y = y;
 		}
 
-		public long DownTime { get; }
 		public long EventTime { get; }
 		public MotionEventActions Action { get; }
 
 		public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, MetaKeyStates metaState) =>
-			new MotionEvent(downTime, eventTime, action, x, y);
+			new MotionEvent(eventTime, action, x, y);
 
-		public static MotionEvent Obtain(MotionEvent other) => new MotionEvent(other.DownTime, other.EventTime, other.Action, other._x, other._y);
+		public static MotionEvent Obtain(MotionEvent other) => new MotionEvent(other.EventTime, other.Action, other._x, other._y);
 
 		public float GetX() => _x;
 
@@ -619,8 +585,6 @@ namespace Android.Views.InputMethods
 	[Flags]
 	public enum HideSoftInputFlags
 	{
-		None = 0,
-		ImplicitOnly = 1,
 		NotAlways = 2
 	}
 

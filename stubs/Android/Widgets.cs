@@ -1,6 +1,6 @@
 // Stand-in for the Android host (there is no Android here): the widgets of Android.Widget, AndroidX
 // AppCompat and Material that the app uses, as property bags with their events and the compat helpers.
-// Attributes of a layout element (text, hint, inputType, checked, max ...) are taken when inflated.
+// Attributes of a layout element (text, hint, checked, max ...) are taken when inflated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,32 +14,8 @@ using Android.Views;
 
 namespace Android.Text
 {
-	[Flags]
-	public enum InputTypes
-	{
-		Null = 0,
-		ClassText = 0x1,
-		ClassNumber = 0x2,
-		TextVariationPassword = 0x80,
-		NumberFlagSigned = 0x1000,
-		NumberFlagDecimal = 0x2000,
-		TextFlagMultiLine = 0x20000
-	}
-
 	public class TextChangedEventArgs : EventArgs
 	{
-		public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount)
-		{
-			Text = text;
-			Start = start;
-			BeforeCount = beforeCount;
-			AfterCount = afterCount;
-		}
-
-		public IEnumerable<char> Text { get; }
-		public int Start { get; }
-		public int BeforeCount { get; }
-		public int AfterCount { get; }
 	}
 }
 
@@ -60,10 +36,6 @@ namespace Android.Widget
 		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
-		protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 	}
 
 	public class LinearLayout : ViewGroup
@@ -72,34 +44,14 @@ namespace Android.Widget
 		{
 		}
 
-		public LinearLayout(Context context, IAttributeSet attrs) : this(context, attrs, 0)
+		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
-		public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) =>
-			Orientation = AndroidAttribute("orientation") == "vertical" ? Orientation.Vertical : Orientation.Horizontal;
-
-		protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
-		public Orientation Orientation { get; set; }
 	}
 
 	public class TextView : View
 	{
-		private static readonly Dictionary<string, InputTypes> InputTypeNames = new Dictionary<string, InputTypes>
-		{
-			["none"] = InputTypes.Null,
-			["text"] = InputTypes.ClassText,
-			["textPassword"] = InputTypes.ClassText | InputTypes.TextVariationPassword,
-			["textMultiLine"] = InputTypes.ClassText | InputTypes.TextFlagMultiLine,
-			["number"] = InputTypes.ClassNumber,
-			["numberSigned"] = InputTypes.ClassNumber | InputTypes.NumberFlagSigned,
-			["numberDecimal"] = InputTypes.ClassNumber | InputTypes.NumberFlagDecimal
-		};
 		private string _text = "";
-		private Drawable[] _compoundDrawables = new Drawable[4];
 
 		public TextView(Context context) : base(context)
 		{
@@ -113,7 +65,6 @@ namespace Android.Widget
 		{
 			_text = Res.ResolveText(AndroidAttribute("text")) ?? "";
 			Hint = Res.ResolveText(AndroidAttribute("hint"));
-			InputType = (AndroidAttribute("inputType") ?? "").Split('|').Aggregate(InputTypes.Null, (all, name) => all | InputTypeNames.GetValueOrDefault(name));
 		}
 
 		protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -131,25 +82,21 @@ namespace Android.Widget
 				value ??= "";
 				if (value == _text)
 					return;
-				var before = _text;
 				_text = value;
-				TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, before.Length, value.Length));
+				TextChanged?.Invoke(this, new TextChangedEventArgs());
 			}
 		}
 
 		public virtual string Hint { get; set; }
 
-		public InputTypes InputType { get; set; }
-
 		public event EventHandler<TextChangedEventArgs> TextChanged;
 
 		/// <summary>
-		/// Left, top, right, bottom.
+		/// Nothing is drawn.
 		/// </summary>
-		public Drawable[] GetCompoundDrawables() => _compoundDrawables.ToArray();
-
-		public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) =>
-			_compoundDrawables = new[] { left, top, right, bottom };
+		public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom)
+		{
+		}
 	}
 
 	public class EditText : TextView
@@ -220,7 +167,7 @@ namespace Android.Widget
 				if (_checked == value)
 					return;
 				_checked = value;
-				CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+				CheckedChange?.Invoke(this, new CheckedChangeEventArgs());
 				OnCheckedChanged();
 			}
 		}
@@ -244,9 +191,6 @@ namespace Android.Widget
 
 		public class CheckedChangeEventArgs : EventArgs
 		{
-			public CheckedChangeEventArgs(bool isChecked) => IsChecked = isChecked;
-
-			public bool IsChecked { get; }
 		}
 	}
 
@@ -261,10 +205,6 @@ namespace Android.Widget
 		}
 
 		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 	}
@@ -312,10 +252,6 @@ namespace Android.Widget
 		}
 
 		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected RadioGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -428,8 +364,6 @@ namespace Android.Widget
 		{
 		}
 
-		public bool Is24HourView { get; set; }
-
 		public int Hour
 		{
 			get => _hour;
@@ -528,10 +462,6 @@ namespace AndroidX.AppCompat.Widget
 		}
 
 		public Toolbar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected Toolbar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -637,10 +567,6 @@ namespace AndroidX.AppCompat.Widget
 		public AppCompatCheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
 		{
 		}
-
-		protected AppCompatCheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 	}
 }
 
@@ -659,10 +585,6 @@ namespace Google.Android.Material.TextField
 		}
 
 		public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs) => Hint = Res.ResolveText(AndroidAttribute("hint"));
-
-		protected TextInputLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 
 		public string Hint { get; set; }
 		public string Error { get; set; }

@@ -23,11 +23,6 @@ namespace MvvmCross.IoC
 		/// </summary>
 		void RegisterSingleton<TInterface>(Func<TInterface> theConstructor) where TInterface : class;
 
-		/// <summary>
-		/// Every Resolve constructs a new TTo through IoCConstruct.
-		/// </summary>
-		void RegisterType<TFrom, TTo>() where TFrom : class where TTo : class, TFrom;
-
 		T IoCConstruct<T>() where T : class;
 
 		/// <summary>

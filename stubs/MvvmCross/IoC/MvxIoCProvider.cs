@@ -76,9 +76,6 @@ namespace MvvmCross.IoC
 			});
 		}
 
-		public void RegisterType<TFrom, TTo>() where TFrom : class where TTo : class, TFrom
-			=> Register(typeof(TFrom), () => IoCConstruct(typeof(TTo)));
-
 		public T IoCConstruct<T>() where T : class
 			=> (T)IoCConstruct(typeof(T));
 

@@ -23,10 +23,6 @@ namespace MvvmCross.ViewModels
 		Task Initialize();
 
 		MvxNotifyTask InitializeTask { get; set; }
-
-		void SaveState(IMvxBundle state);
-
-		void ReloadState(IMvxBundle state);
 	}
 
 	public interface IMvxViewModel<in TParameter> : IMvxViewModel

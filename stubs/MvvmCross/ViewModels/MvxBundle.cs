@@ -7,14 +7,4 @@ namespace MvvmCross.ViewModels
 	{
 		IDictionary<string, string> Data { get; }
 	}
-
-	public class MvxBundle : IMvxBundle
-	{
-		public MvxBundle(IDictionary<string, string> data = null)
-		{
-			Data = data ?? new Dictionary<string, string>();
-		}
-
-		public IDictionary<string, string> Data { get; }
-	}
 }

@@ -39,12 +39,6 @@ namespace MvvmCross.ViewModels
 
 		public MvxNotifyTask InitializeTask { get; set; }
 
-		public void SaveState(IMvxBundle state)
-			=> SaveStateToBundle(state);
-
-		public void ReloadState(IMvxBundle state)
-			=> ReloadFromBundle(state);
-
 		protected virtual void SaveStateToBundle(IMvxBundle bundle)
 		{
 		}

@@ -1,5 +1,6 @@
 // Stand-in for MvvmCross (not available from any registry here): builds view models through IoC
-// and takes them through Init, state reload, Prepare and the start of Initialize.
+// and takes them through Init, Prepare and the start of Initialize. No saved state is ever handed in
+// here, so none is reloaded.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,7 +24,7 @@ namespace MvvmCross.ViewModels
 			if ((request as MvxViewModelInstanceRequest)?.ViewModelInstance is IMvxViewModel loaded)
 				return loaded;
 
-			var viewModel = Construct(request, savedState);
+			var viewModel = Construct(request);
 			viewModel.Prepare();
 			viewModel.InitializeTask = MvxNotifyTask.Create(viewModel.Initialize);
 			return viewModel;
@@ -31,20 +32,18 @@ namespace MvvmCross.ViewModels
 
 		public IMvxViewModel LoadViewModel<TParameter>(MvxViewModelRequest request, TParameter param, IMvxBundle savedState)
 		{
-			var viewModel = Construct(request, savedState);
+			var viewModel = Construct(request);
 			viewModel.Prepare();
 			((IMvxViewModel<TParameter>)viewModel).Prepare(param);
 			viewModel.InitializeTask = MvxNotifyTask.Create(viewModel.Initialize);
 			return viewModel;
 		}
 
-		private static IMvxViewModel Construct(MvxViewModelRequest request, IMvxBundle savedState)
+		private static IMvxViewModel Construct(MvxViewModelRequest request)
 		{
 			var viewModel = (IMvxViewModel)Mvx.IoCProvider.IoCConstruct(request.ViewModelType);
 			if (request.ParameterValues != null)
 				CallInit(viewModel, request.ParameterValues);
-			if (savedState != null)
-				viewModel.ReloadState(savedState);
 			return viewModel;
 		}
 

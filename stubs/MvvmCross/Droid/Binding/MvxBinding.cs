@@ -208,7 +208,7 @@ namespace MvvmCross.Binding.Bindings
 		public static object Coerce(object value, Type type)
 		{
 			if (type == typeof(ViewStates) && value is MvxVisibility visibility)
-				return visibility == MvxVisibility.Visible ? ViewStates.Visible : visibility == MvxVisibility.Hidden ? ViewStates.Invisible : ViewStates.Gone;
+				return visibility == MvxVisibility.Visible ? ViewStates.Visible : ViewStates.Gone;
 			if (type == typeof(ViewStates) && value is bool visible)
 				return visible ? ViewStates.Visible : ViewStates.Gone;
 			if (value == null || type.IsInstanceOfType(value))

@@ -19,7 +19,6 @@ namespace MvvmCross.UI
 	public enum MvxVisibility
 	{
 		Visible,
-		Hidden,
 		Collapsed
 	}
 }
