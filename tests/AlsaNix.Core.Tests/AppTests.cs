@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Core.LocalisationResources;
 using MvvmCross;
 using Prinonor.Common.Sqlite.Services;
@@ -16,6 +17,7 @@ using AlsaNix.Core.Services.Settings;
 using AlsaNix.Core.Services.Staff;
 using AlsaNix.Core.Services.Sync;
 using AlsaNix.Core.Services.Sync.IdSync;
+using AlsaNix.Core.ViewModels;
 using Xunit;
 
 namespace AlsaNix.Core.Tests
@@ -38,6 +40,25 @@ namespace AlsaNix.Core.Tests
 				Assert.IsAssignableFrom(type, Mvx.IoCProvider.Resolve(type));
 
 			Assert.Same(app.Get<QuestionnaireFormsPreparer>(), app.Get<IQuestionnairePreparerFactory>().Get((QuestionnaireType.Mds, 2)));
+		}
+
+		[Fact]
+		public void ResultViewModels_KeepThePendingResultWhileTheirViewIsOnlyRecreated()
+		{
+			using var app = new BackendApp();
+			var caregivers = Mvx.IoCProvider.IoCConstruct<CaregiverSelectionViewModel>();
+			var filter = Mvx.IoCProvider.IoCConstruct<LogFilterViewModel>();
+			caregivers.CloseCompletionSource = new TaskCompletionSource<object>();
+			filter.CloseCompletionSource = new TaskCompletionSource<object>();
+
+			caregivers.ViewDestroy(false);
+			filter.ViewDestroy(false);
+			Assert.False(caregivers.CloseCompletionSource.Task.IsCompleted || filter.CloseCompletionSource.Task.IsCompleted);
+
+			caregivers.ViewDestroy();
+			filter.ViewDestroy();
+			Assert.Equal(0, caregivers.CloseCompletionSource.Task.Result);
+			Assert.True(filter.CloseCompletionSource.Task.IsCanceled);
 		}
 
 		[Fact]

@@ -94,8 +94,8 @@ namespace AlsaNix.Core.Tests
 		}
 
 		/// <summary>
-		/// Opens the sync screen and waits until it closes or shows an error; ProgressTexts gets
-		/// every progress text it shows.
+		/// Opens the sync screen and waits until it closes, shows an error or has finished; ProgressTexts
+		/// gets every progress text it shows.
 		/// </summary>
 		public async Task<SyncViewModel> Sync(SyncViewModel.State state = SyncViewModel.State.StayOpen, List<string> progressTexts = null)
 		{
@@ -108,7 +108,7 @@ namespace AlsaNix.Core.Tests
 					sync.ProgressText.Changed += (_, _) => progressTexts.Add(sync.ProgressText.Value);
 			};
 			await Get<IMvxNavigationService>().Navigate<SyncViewModel, SyncViewModel.Parameter>(new SyncViewModel.Parameter { State = state });
-			await Presenter.Until(() => Presenter.Count("close SyncViewModel") > closed || viewModel.CancelButtonVisible.Value);
+			await Presenter.Until(() => Presenter.Count("close SyncViewModel") > closed || viewModel.CancelButtonVisible.Value || !viewModel.SyncSpinnerVisibility.Value);
 			return viewModel;
 		}
 

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using AlsaNix.Core.Services;
+using AlsaNix.Core.ViewModels;
 using Xunit;
 
 namespace AlsaNix.Core.Tests
@@ -20,6 +21,17 @@ namespace AlsaNix.Core.Tests
 
 			Assert.Null(await app.Get<ICompanyRegistrationService>().GetLocalBackend());
 			Assert.Empty(app.Presenter.Log);
+		}
+
+		[Fact]
+		public async Task StaffLogin_ShowsTheStaffIdThatTheRegistrationHandsOn()
+		{
+			using var app = new BackendApp();
+			await app.SignedInAndSynced();
+
+			await app.RegisterCompany(staffId: "1002");
+
+			Assert.Equal("1002", (await app.Shown<StaffLoginViewModel>()).StaffId.Value);
 		}
 	}
 }

@@ -50,6 +50,8 @@ namespace AlsaNix.Core.Tests
 			Assert.Empty(await caregivers.LoadCaregivers(1002));
 			var stored = await staff.Connection.RunInTransaction(c => c.GetAsync<ContactPerson>(listed.Id));
 			Assert.Equal(("4", "05.3.1950", "Ehemann"), (stored.Codtr, stored.Birthdate, stored.Relationship));
+			var opened = await caregivers.GetCaregiver(listed.Id);
+			Assert.Equal(("Hans", "Muster"), (opened.FirstName, opened.LastName));
 		}
 	}
 }

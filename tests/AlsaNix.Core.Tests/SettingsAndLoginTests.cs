@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Prinonor.Common.Sqlite.Services;
 using Prinonor.Common.Sqlite.Utils.SqlLogger;
 using AlsaNix.Core.Exceptions;
 using AlsaNix.Core.Services.Database;
@@ -24,16 +25,31 @@ namespace AlsaNix.Core.Tests
 			Assert.True(await settings.RequireFullSync());
 			Assert.True(await settings.IsFirstAppStart());
 			Assert.Equal(1, await settings.GetAbklaerungsIdCounter());
+			Assert.Equal(TimeSpan.FromSeconds(1000), await settings.NetworkTimeout());
 
 			await settings.SetLogRetainTimespan(3);
 			await settings.SetRequireFullSync(false);
 			await settings.SetIsFirstAppStart(false);
 			await settings.SetLastAbklaerungsCounter(42);
+			await settings.SetNetworkTimeout(30);
 
 			Assert.Equal(TimeSpan.FromDays(3), await settings.LogRetainTimespan());
 			Assert.False(await settings.RequireFullSync());
 			Assert.False(await settings.IsFirstAppStart());
 			Assert.Equal(42, await settings.GetAbklaerungsIdCounter());
+			Assert.Equal(TimeSpan.FromSeconds(30), await settings.NetworkTimeout());
+		}
+
+		[Fact]
+		public async Task UserConnection_IsTheRequestedStaffMembersAlsoWhenItsDatabaseIsAlreadyOpen()
+		{
+			using var app = new AppFixture();
+			var database = app.Get<IDatabaseService>();
+			await database.UserConnection(7);
+
+			var open = app.Get<IDatabaseConnectionService>().SetupConnection("8");
+
+			Assert.Same(open, (await database.UserConnection(8)).Connection);
 		}
 
 		[Fact]

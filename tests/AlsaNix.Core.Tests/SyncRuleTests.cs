@@ -10,6 +10,7 @@ using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.Network;
 using AlsaNix.Core.Services.Caregiver;
 using AlsaNix.Core.Services.Staff;
+using AlsaNix.Core.ViewModels;
 using Xunit;
 using Server = AlsaNix.Backend;
 
@@ -58,6 +59,7 @@ namespace AlsaNix.Core.Tests
 			await app.SignedInAndSynced();
 			await FinishedWork(app);
 			var requests = app.Network.Requests.Length;
+			var closed = app.Presenter.Count("close SyncViewModel");
 			var texts = new List<string>();
 
 			var sync = await app.Sync(progressTexts: texts);
@@ -67,6 +69,7 @@ namespace AlsaNix.Core.Tests
 			Assert.Equal(("", 1d), (sync.ErrorText.Value, sync.ProgressPercentage.Value));
 			Assert.Equal(new[] { "POST " + SyncRoute, "GET " + SyncRoute }, Since(app, requests).Take(2));
 			Assert.StartsWith("PUT " + SyncRoute + "&token=", app.Network.Requests.Last());
+			Assert.Equal(closed, app.Presenter.Count("close SyncViewModel"));
 		}
 
 		[Fact]
@@ -142,6 +145,24 @@ namespace AlsaNix.Core.Tests
 			var patients = await app.Local<Patient>();
 			Assert.Equal("Bär", patients.Single(p => p.SpitexId == 6).Lastname);
 			Assert.Equal("nur lokal", patients.Single(p => p.SpitexId == 2).Lastname);
+		}
+
+		[Fact]
+		public async Task Download_StaysFullUntilTheFirstOneSucceeds()
+		{
+			using var app = new BackendApp();
+			app.Network.Answer = request => request.Method == HttpMethod.Get && request.RequestUri.Query.StartsWith(SyncRoute) ? HttpStatusCode.InternalServerError : null;
+			await app.RegisterCompany();
+			await app.SignIn();
+			var failed = await app.Shown<SyncViewModel>();
+			await app.Presenter.Until(() => failed.CancelButtonVisible.Value);
+			await failed.CancelCommand.ExecuteAsync();
+			app.Network.Answer = null;
+			var requests = app.Network.Requests.Length;
+
+			await app.Sync();
+
+			Assert.Contains("GET " + SyncRoute + "&full", Since(app, requests));
 		}
 	}
 }

@@ -16,6 +16,8 @@ namespace AlsaNix.Droid.Jobs.Tests
 	{
 		private const string PatientList = "fragments: PatientSelectionFragment\n";
 
+		private static readonly string SyncDone = $"sync_progress TextView \"{Text("message_done")}\"";
+
 		[Fact]
 		public void Start_RoutesToTheRegistration_WhichOpensTheLogChecksItsInputAndRegisters()
 		{
@@ -89,7 +91,7 @@ namespace AlsaNix.Droid.Jobs.Tests
 			Run("date 1960-01-02", "caregiver_create_button Button \"Speichern\"\n");
 			Run("tap caregiver_create_button", "\"Meier, Peter (");
 
-			Run("row listView 0", "Bezugsperson: Meier Peter");
+			Run("row listView 0", "Bezugsperson: Peter Meier");
 		}
 
 		[Fact]
@@ -123,7 +125,8 @@ namespace AlsaNix.Droid.Jobs.Tests
 			Assert.True(SpinWait.SpinUntil(() => Server.Store.Table<ContactPerson>().Any(c => c.Profession == "Bäcker"), 20000));
 			var caregiver = Server.Store.Table<ContactPerson>().Single(c => c.Profession == "Bäcker");
 			Assert.Contains(Server.Store.Table<Answer>(), a => a.PatientId == 20001 && a.FrageId == 0 && a.Wert == caregiver.ContactPersonId.ToString());
-			WaitFor(PatientList);
+			WaitFor(SyncDone);
+			Run("back", PatientList);
 		}
 
 		[Fact]
@@ -180,7 +183,8 @@ namespace AlsaNix.Droid.Jobs.Tests
 			Run("tap LoginButton", $"ErrorText TextView \"{Text("error_unauthorized")}\"");
 			Run("type PasswordInput anna1001");
 
-			Run("tap LoginButton", PatientList);
+			Run("tap LoginButton", SyncDone);
+			Run("back", PatientList);
 			Assert.DoesNotContain(Server.Store.Table<Token>(), t => t.Value == token.Value);
 		}
 

@@ -123,15 +123,16 @@ namespace AlsaNix.Core.ViewModels
 
         public override void ViewDestroy(bool viewFinishing = true)
         {
-            // Completing with 0 when the view is destroyed without a choice keeps an awaiting
-            // caller from hanging; 0 therefore means no contact person was selected.
-            if (CloseCompletionSource?.Task != null && !CloseCompletionSource.Task.IsCompleted && !CloseCompletionSource.Task.IsFaulted &&
+            // Completing with 0 when the view is finished without a choice keeps an awaiting
+            // caller from hanging; 0 therefore means no contact person was selected. A view that
+            // is only recreated keeps the selection open.
+            if (viewFinishing && CloseCompletionSource?.Task != null && !CloseCompletionSource.Task.IsCompleted && !CloseCompletionSource.Task.IsFaulted &&
                 !CloseCompletionSource.Task.IsCanceled)
             {
                 CloseCompletionSource?.TrySetResult(0);
             }
 
-            base.ViewDestroy();
+            base.ViewDestroy(viewFinishing);
         }
     }
 }

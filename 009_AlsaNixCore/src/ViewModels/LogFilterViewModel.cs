@@ -72,14 +72,14 @@ namespace AlsaNix.Core.ViewModels
 
         public override void ViewDestroy(bool viewFinishing = true)
         {
-            // Cancels the pending result when the view goes away without Close, so the awaiting
-            // caller does not wait forever.
-            if (CloseCompletionSource?.Task != null && !CloseCompletionSource.Task.IsCompleted && !CloseCompletionSource.Task.IsFaulted)
+            // Cancels the pending result when the view is finished without Close, so the awaiting
+            // caller does not wait forever; a view that is only recreated keeps it pending.
+            if (viewFinishing && CloseCompletionSource?.Task != null && !CloseCompletionSource.Task.IsCompleted && !CloseCompletionSource.Task.IsFaulted)
             {
                 CloseCompletionSource?.TrySetCanceled();  
             }
 
-            base.ViewDestroy();
+            base.ViewDestroy(viewFinishing);
         }
 
         public void Prepare(LogFilterSelection parameter)

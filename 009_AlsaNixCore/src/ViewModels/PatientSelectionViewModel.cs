@@ -98,7 +98,7 @@ namespace AlsaNix.Core.ViewModels
 		{
 			// Cancels a pending deferred search so it does not run against a destroyed view.
 			SearchTask.Cancel();
-			base.ViewDestroy();
+			base.ViewDestroy(viewFinishing);
 		}
 
         public override void ViewAppeared()

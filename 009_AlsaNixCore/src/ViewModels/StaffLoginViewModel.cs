@@ -81,10 +81,10 @@ namespace AlsaNix.Core.ViewModels
 			
 			_staffData = await _staffService.LoadLoginData().AnyContext();
             DbActiveStaff lastActiveStaff = GetLastLogin();
-            if (lastActiveStaff != null)
+            if (lastActiveStaff != null && string.IsNullOrEmpty(StaffId.Value))
             {
-                // Pre-fills the staff who logged in most recently and overwrites any ID set
-                // earlier through Prepare.
+                // Pre-fills the staff who logged in most recently unless an ID was set earlier
+                // through Prepare.
                 StaffId.Value = lastActiveStaff.StaffId.ToString();
             }
 		}

@@ -150,7 +150,7 @@ namespace AlsaNix.Core.ViewModels
             // fields.
             DeregisterSync(_activeSync);
 
-            base.ViewDestroy();
+            base.ViewDestroy(viewFinishing);
         }
 
         private void RegisterForSync(SyncProgress sync)
@@ -272,7 +272,10 @@ namespace AlsaNix.Core.ViewModels
                     await _navigationService.Close(this).AnyContext();
                     break;
                 case State.StayOpen:
-                    await _navigationService.Close(this).AnyContext();
+                    // Stays open once a sync has finished and hidden the spinner; Cancel closes it
+                    // before that.
+                    if (SyncSpinnerVisibility.Value)
+                        await _navigationService.Close(this).AnyContext();
                     break;
                 default:
                     // Reached only for a value outside the enum, such as an unknown integer

@@ -93,8 +93,8 @@ namespace AlsaNix.Core.Services.Caregiver
                 return new CaregiverProjection()
                 {
                     PatientId = contact.PatientId,
-                    FirstName = contact.Prename,
-                    LastName = contact.Name,
+                    FirstName = contact.Name,
+                    LastName = contact.Prename,
                     BirthDate = contact.Birthdate
                 };
             }).AnyContext();

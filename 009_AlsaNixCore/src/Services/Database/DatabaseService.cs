@@ -88,16 +88,15 @@ namespace AlsaNix.Core.Services.Database
 
                 var label = staffId.ToString();
                 var connection = _databaseProvider.GetConnectionByLabel(label);
-                // Schema is applied and a new wrapper stored only when the provider has no
-                // connection under this label yet.
+                // Schema is applied only when the provider has no connection under this label yet.
                 if (connection == null)
                 {
                     connection = _databaseProvider.SetupConnection(label);
                     await _databaseProvider.ApplySchema(_appSchemaManager.UserManager, label).AnyContext();
-
-                    var userTransactionable = new SqliteTransactionable(connection);
-                    _userConnection = new DbConnection(staffId, connection, userTransactionable);
                 }
+
+                var userTransactionable = new SqliteTransactionable(connection);
+                _userConnection = new DbConnection(staffId, connection, userTransactionable);
 
                 return _userConnection;
             }

@@ -67,9 +67,8 @@ namespace AlsaNix.Core.Services.Settings
 
         public async Task<TimeSpan> NetworkTimeout()
         {
-            // The stored value is read but the returned timeout is always 1000 seconds.
-            await Read<double>(AppSettings.Network.Timeout).AnyContext();
-            return TimeSpan.FromSeconds(1000);
+            var seconds = await Read<double>(AppSettings.Network.Timeout).AnyContext();
+            return TimeSpan.FromSeconds(seconds);
         }
 
         public Task SetNetworkTimeout(int timout)

@@ -122,10 +122,10 @@ namespace AlsaNix.Core.Services.Sync
             }
             catch (Exception e) when (e is ApiException apiException)
             {
-                // The response body is logged before the failure is recorded, so the log comes
-                // before the finish event.
-                await OnApiException(apiException);
+                // The failure is recorded before the response body is logged, so a body that cannot
+                // be read still leaves the sync failed.
                 progress.Fail(e);
+                await OnApiException(apiException);
             }
             catch (Exception e)
             {

@@ -46,7 +46,7 @@ namespace AlsaNix.Core.ViewModels.Questionnare
         {
             return new FormParameter
             {
-                PatientId = int.Parse(state.Data["PatientId"]),
+                PatientId = long.Parse(state.Data["PatientId"]),
                 FormTypeId = int.Parse(state.Data["FormTypeId"]),
                 FormTypeAbbreviation = state.Data["FormTypeAbbreviation"],
                 FormTypeType = int.Parse(state.Data["FormTypeType"]),

@@ -38,15 +38,15 @@ namespace AlsaNix.Core.Services.Sync.Steps
 
                 bool fullSync = await parameter.AppSettingsService.RequireFullSync();
                 var isFirstStart = await parameter.AppSettingsService.IsFirstAppStart();
-                // The first-start flag is cleared before the download succeeds; if the download
-                // then fails, the next sync may be a delta sync only.
-                parameter.AppSettingsService.SetIsFirstAppStart(false).FireAndForget();
                 // The first start always forces a full download, since the local database is still
                 // empty.
                 fullSync = fullSync || isFirstStart;
                 parameter.SyncProgress.UpdateProgressText("sync_message_download");
 
                 parameter.Downloaded = await DownloadData(parameter.HttpClient, fullSync);
+                // The first-start flag is cleared only once the download has succeeded, so a failed
+                // first download is asked for in full again.
+                parameter.AppSettingsService.SetIsFirstAppStart(false).FireAndForget();
                 // Marks the download as done so the confirmation step will acknowledge it.
                 parameter.SyncFinished = true;
 
