@@ -58,6 +58,17 @@ namespace Prinonor.Tests
 		}
 
 		[Fact]
+		public async Task TaskListVisitorThrowsWhenEveryWorkerFails()
+		{
+			var counters = Enumerable.Range(0, 10).Select(_ => new Counter()).ToList();
+			var visitor = new TaskListVisitor<List<Counter>, Counter>(list => list, new Function<Counter, Counter>((counter, _) =>
+				throw new InvalidOperationException("visit failed")), concurrency: 1);
+
+			var error = await Assert.ThrowsAsync<InvalidOperationException>(() => visitor.Run(counters).WaitAsync(TimeSpan.FromSeconds(5)));
+			Assert.Equal("visit failed", error.Message);
+		}
+
+		[Fact]
 		public void SteppedProgressAllowsOnlyItsSteps()
 		{
 			var reports = new List<double>();
@@ -86,6 +97,42 @@ namespace Prinonor.Tests
 			deferred.Cancel();
 			await Task.Delay(200);
 			Assert.Equal(1, runs);
+		}
+
+		/// <summary>
+		/// Holds posted continuations, as a UI thread does until its current handler returns.
+		/// </summary>
+		private class HeldContext : SynchronizationContext
+		{
+			public readonly List<Action> Posted = new List<Action>();
+			public override void Post(SendOrPostCallback d, object state) => Posted.Add(() => d(state));
+		}
+
+		[Fact]
+		public async Task DeferredTaskCancelledAndScheduledAgainKeepsOneLoop()
+		{
+			var runs = 0;
+			var gate = new TaskCompletionSource<bool>();
+			var deferred = new DeferredTask(async _ =>
+			{
+				Interlocked.Increment(ref runs);
+				await gate.Task;
+			}, TimeSpan.FromMilliseconds(50));
+
+			var previous = SynchronizationContext.Current;
+			var held = new HeldContext();
+			SynchronizationContext.SetSynchronizationContext(held);
+			deferred.Schedule();
+			deferred.Cancel();
+			deferred.Schedule();
+			SynchronizationContext.SetSynchronizationContext(previous);
+			held.Posted.ForEach(a => a());
+			await TempDatabase.Until(() => Task.FromResult(runs > 0));
+			await Task.Delay(200);
+			deferred.Schedule();
+			await Task.Delay(200);
+			Assert.Equal(1, runs);
+			gate.SetResult(true);
 		}
 
 		[Fact]

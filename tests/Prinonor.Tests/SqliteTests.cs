@@ -78,10 +78,28 @@ namespace Prinonor.Tests
 				throw new InvalidOperationException("boom");
 			}));
 			Assert.Equal("boom", error.Message);
+			connection.SynchronousConnection.BeginTransaction();
+			await Assert.ThrowsAsync<InvalidOperationException>(() => transactionable.RunInTransaction(() => connection.InsertAsync(new Item { Id = 4 })));
+			connection.SynchronousConnection.Rollback();
 			await transactionable.RunInTransaction(() => connection.InsertAsync(new Item { Id = 3 })).WaitAsync(TimeSpan.FromSeconds(5));
 
 			var ids = (await connection.Table<Item>().ToListAsync()).Select(i => i.Id);
 			Assert.Equal(new[] { 1, 3 }, ids.OrderBy(i => i));
+		}
+
+		[Fact]
+		public async Task FailedCommitKeepsItsError()
+		{
+			using var db = new TempDatabase();
+			var connection = db.Open();
+			await connection.ExecuteAsync("pragma foreign_keys = on");
+			await connection.ExecuteAsync("create table Parent (Id integer primary key)");
+			await connection.ExecuteAsync("create table Child (Id integer primary key, ParentId integer references Parent (Id) deferrable initially deferred)");
+			var transactionable = new SqliteTransactionable(connection);
+
+			var error = await Assert.ThrowsAsync<SQLiteException>(() => transactionable.RunInTransaction(() => connection.ExecuteAsync("insert into Child values (1, 5)")));
+			Assert.Equal(SQLite3.Result.Constraint, error.Result);
+			Assert.Equal(0, await connection.ExecuteScalarAsync<int>("select count(*) from Child"));
 		}
 
 		[Fact]
@@ -153,6 +171,36 @@ namespace Prinonor.Tests
 
 			async Task<SqlLogEntry[]> Rows() => (await connection.Table<SqlLogEntry>().ToListAsync())
 				.Where(r => r.Path.EndsWith(nameof(SqliteTests) + ".cs")).OrderBy(r => r.Id).ToArray();
+		}
+
+		[Fact]
+		public async Task LoggerOverflowKeepsTheNewestEntries()
+		{
+			using var db = new TempDatabase();
+			var connection = await db.OpenWith(typeof(SqlLogEntry));
+			Prinonor.Common.Sqlite.Database.SQLiteAsyncConnection current = null;
+			var calls = 0;
+			// From the third call on the connection comes late, so an entry the target logs into
+			// itself loops instead of recursing.
+			var target = new SqlLogTarget(async () =>
+			{
+				if (Interlocked.Increment(ref calls) > 2) await Task.Yield();
+				return current;
+			}, maxBufferSize: 1);
+			Logger.AddTarget(target);
+			try
+			{
+				Logger.Info("dropped");
+				Logger.Info("kept");
+				await Task.Delay(200);
+				current = connection;
+				Logger.Info("written");
+				await TempDatabase.Until(async () => (await connection.Table<SqlLogEntry>().ToListAsync()).Count >= 2);
+			}
+			finally { Logger.RemoveTarget(target); }
+
+			var rows = await connection.Table<SqlLogEntry>().ToListAsync();
+			Assert.Equal(new[] { "kept", "written" }, rows.OrderBy(r => r.Id).Select(r => r.Message));
 		}
 
 		public class IndexColumn

@@ -63,7 +63,7 @@ namespace Prinonor.Tests
 	public class Pair
 	{
 		[PrimaryKey] public int A { get; set; }
-		[PrimaryKey] public int B { get; set; }
+		[PrimaryKey, Column("Order")] public int B { get; set; }
 		[Indexed(Name = "ix_pair_kind_name", Order = 2, Unique = true)] public string Name { get; set; }
 		[Indexed(Name = "ix_pair_kind_name", Order = 1, Unique = true)] public int Kind { get; set; }
 	}

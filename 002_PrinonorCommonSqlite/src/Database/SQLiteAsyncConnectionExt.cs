@@ -26,7 +26,8 @@ namespace Prinonor.Common.Sqlite.Database
         /// <param name="type">The type of model to look for</param>
         public bool TableExists(Type type) {
             // The table name is bound as a parameter and matched against table entries in
-            // sqlite_master.
+            // sqlite_master, under the connection's lock like every asynchronous call.
+            using var connectionLock = SynchronousConnection.Lock();
             var cmd = SynchronousConnection.CreateCommand("SELECT name FROM sqlite_master WHERE type='table' AND name=?", GetMapping(type).TableName);
             var result = cmd.ExecuteScalar<string>();
             // ExecuteScalar gives null when no row matches.

@@ -35,11 +35,11 @@ namespace Prinonor.Common.Sqlite.Extensions
                 bool fts4 = (createFlags & CreateFlags.FullTextSearch4) != 0;
                 // Column declarations lose their own "primary key" text so one table-level key
                 // lists every IsPK column. With PK columns A and B, this ends ",PRIMARY
-                // KEY(A,B))". FTS flags make it a virtual table.
+                // KEY("A","B"))". FTS flags make it a virtual table.
                 var query = ("create " + (fts3 || fts4 ? "virtual " : string.Empty) + "table if not exists \"" + map.TableName + "\" "
                     + (fts3 ? "using fts3 " : fts4 ? "using fts4 " : string.Empty)
                     + "(\n" + string.Join(",\n", map.Columns.Select(p => Orm.SqlDecl(p, connection.StoreDateTimeAsTicks, connection.StoreTimeSpanAsTicks)).ToArray())).Replace("primary key", "")
-                    + ",PRIMARY KEY(" + string.Join(",", map.Columns.Where(c => c.IsPK).Select(c => c.Name))
+                    + ",PRIMARY KEY(" + string.Join(",", map.Columns.Where(c => c.IsPK).Select(c => "\"" + c.Name + "\""))
                     + "))";
                 connection.Execute(query);
             }

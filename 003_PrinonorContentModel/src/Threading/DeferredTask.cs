@@ -50,7 +50,6 @@ namespace Prinonor.ContentModel.Threading
                     // again with the new deferral.
                     case State.WaitingForExecution:
                         _cancellationTokenSource?.Cancel();
-                        _cancellationTokenSource = null;
                         break;
                     // A call during a run is only recorded; ConsiderReSchedule turns it into one
                     // further run once the current one finishes.
@@ -119,11 +118,11 @@ namespace Prinonor.ContentModel.Threading
                     }
                     else
                     {
-                        // Our own delay was cancelled: restart only if a reschedule is pending,
-                        // not after Cancel reset the state.
+                        // Our own delay was cancelled: restart only if a reschedule is pending on
+                        // our token, not after Cancel reset the state or a newer loop took over.
                         lock (_lock)
                         {
-                            if (_state == State.WaitingForExecution)
+                            if (_state == State.WaitingForExecution && _cancellationTokenSource?.Token == cancellationToken)
                             {
                                 _cancellationTokenSource = new CancellationTokenSource();
                                 cancellationToken = _cancellationTokenSource.Token;

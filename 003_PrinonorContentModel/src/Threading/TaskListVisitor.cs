@@ -43,12 +43,13 @@ namespace Prinonor.ContentModel.Threading
             for (var i = 0; i < _concurrency; i++) workers[i] = new Worker(_visitor, progressUpdater, ct);
             progress.Report(new ProgressState(0, total));
             // Workers start before items are added, otherwise the bounded collection would block
-            // adding forever.
+            // adding forever. Once every worker has failed nothing takes items any more, so adding
+            // ends there and the workers' error is thrown.
             var workerTasks = Task.WhenAll(workers.Select(w => w.Start(workCollection)));
             int index = 0;
             foreach (var listElement in listElements)
             {
-                await workCollection.AddAsync(new Work(index++, listElement), ct).AnyContext();
+                await (await Task.WhenAny(workCollection.AddAsync(new Work(index++, listElement), ct), workerTasks).AnyContext()).AnyContext();
             }
             // Lets OutputAvailableAsync return false once drained, which ends each worker loop.
             workCollection.CompleteAdding();

@@ -26,7 +26,16 @@ namespace Prinonor.EntityModel.Sqlite.Transactional
             // users of the connection are blocked just for that moment.
             using (connection.Lock())
             {
-                connection.BeginTransaction();
+                try
+                {
+                    connection.BeginTransaction();
+                }
+                catch
+                {
+                    // No transaction began, so nothing would ever release its turn.
+                    _transactionLock.Dispose();
+                    throw;
+                }
             }
         }
 

@@ -29,9 +29,10 @@ namespace Prinonor.EntityModel.Sqlite.Transactional
             }
             catch
             {
-                // Rollback also releases the transaction turn; skipping it would block every later
-                // transaction on this instance.
-                tx.Rollback();
+                // Disposing rolls back and releases the transaction turn; skipping it would block every
+                // later transaction on this instance. After a failed commit the transaction is already
+                // completed, so it does nothing and the commit error is rethrown.
+                tx.Dispose();
                 throw;
             }
         }
@@ -53,7 +54,7 @@ namespace Prinonor.EntityModel.Sqlite.Transactional
             }
             catch
             {
-                tx.Rollback();
+                tx.Dispose();
                 throw;
             }
         }

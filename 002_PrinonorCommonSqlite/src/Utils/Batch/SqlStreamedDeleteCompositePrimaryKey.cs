@@ -56,7 +56,7 @@ namespace Prinonor.Common.Sqlite.Utils.Batch
 			_builder.Length = 0;
 			_builder.Append("(");
 			foreach (var primaryKey in _primaryKeys)
-				_builder.Append(primaryKey.Name).Append("=? and ");
+				_builder.Append('"').Append(primaryKey.Name).Append("\"=? and ");
 			// Removes the final " and " (5 characters), so the last key column is not followed by
 			// a dangling connective.
 			_builder.Length -= 5;
@@ -65,7 +65,7 @@ namespace Prinonor.Common.Sqlite.Utils.Batch
 			_builder.Length = 0;
 			_builder.Insert(0, predicate, _itemCount);
 			// Removes the trailing "or". For 2 rows with key columns a and b, the where clause
-			// becomes "(a=? and b=?)or(a=? and b=?)".
+			// becomes "("a"=? and "b"=?)or("a"=? and "b"=?)".
 			_builder.Length -= 2;
 			await _connection.ExecuteAsync(_deleteQuery + _builder.ToString(), _parameter.ToArray()).AnyContext();
 			_parameter.Clear();

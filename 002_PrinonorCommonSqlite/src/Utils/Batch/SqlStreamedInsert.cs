@@ -76,7 +76,7 @@ namespace Prinonor.Common.Sqlite.Utils.Batch
 
 		private static string BuildInsertQuery(TableMapping mapping, TableMapping.Column[] columns, InsertType insertType)
 		{
-			var columnNames = string.Join(",", columns.Select(c => c.Name));
+			var columnNames = string.Join(",", columns.Select(c => "\"" + c.Name + "\""));
 			return $"{(insertType == InsertType.Insert ? "insert" : "insert or replace")} into {mapping.TableName}({columnNames}) values";
 		}
 

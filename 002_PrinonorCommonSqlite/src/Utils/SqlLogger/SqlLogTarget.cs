@@ -55,8 +55,9 @@ namespace Prinonor.Common.Sqlite.Utils.SqlLogger
 
 		private async Task LogAsync(LogEntry entry)
 		{
-			// Skips the error message that LogAsync itself logs when saving fails. Without this, a
-			// broken database would send each failure back into this target again and again.
+			// Skips the error message that LogAsync itself logs when saving fails, and the overflow
+			// warning of LimitQueueSize. Without this, a broken database or a full buffer would send
+			// each message back into this target again and again.
 			if (IsLogMethod(entry)) return;
 			if (entry.Severity < _minSeverity) return;
 
@@ -65,10 +66,10 @@ namespace Prinonor.Common.Sqlite.Utils.SqlLogger
 		}
 
 		/// <summary>
-		/// Matches by method name and file name, so renaming LogAsync or this file stops the check
-		/// from matching.
+		/// Matches by method name and file name, so renaming LogAsync, LimitQueueSize or this file
+		/// stops the check from matching.
 		/// </summary>
-		private static bool IsLogMethod(LogEntry entry) => entry.Caller == nameof(LogAsync) &&
+		private static bool IsLogMethod(LogEntry entry) => (entry.Caller == nameof(LogAsync) || entry.Caller == nameof(LimitQueueSize)) &&
 														   entry.Path.EndsWith(nameof(SqlLogTarget) + ".cs");
 
 		private async Task DoLog(LogEntry entry)
