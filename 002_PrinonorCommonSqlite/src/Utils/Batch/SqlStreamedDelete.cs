@@ -40,7 +40,7 @@ namespace Prinonor.Common.Sqlite.Utils.Batch
 		}
 
 		private static string BuildDeleteQuery(TableMapping mapping) =>
-			$"delete from {mapping.TableName} where {mapping.PK.Name} in (";
+			$"delete from {mapping.TableName} where \"{mapping.PK.Name}\" in (";
 
 		/// <inheritdoc />
 		public Task Push(T item)
