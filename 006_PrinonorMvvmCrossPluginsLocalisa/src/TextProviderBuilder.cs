@@ -37,23 +37,24 @@ namespace Prinonor.MvvmCross.Plugins.Localisation
 
         /// <summary>
         /// The provider serves as both loader and text provider, so loaded text is what
-        /// TextProvider returns. Only this path sets the log.
+        /// TextProvider returns.
         /// </summary>
         public TextProviderBuilder(string generalNamespaceKey,
                                    string rootFolderForResources,
                                    MvxJsonDictionaryTextProvider provider,
                                    IMvxLog log)
-            : this (generalNamespaceKey, rootFolderForResources, provider, provider) 
+            : this (generalNamespaceKey, rootFolderForResources, provider, provider, log) 
         {
-            _log = log;
         }
         
 
         public TextProviderBuilder(string generalNamespaceKey,
                                    string rootFolderForResources,
                                    IMvxJsonDictionaryTextLoader textLoader,
-                                   IMvxTextProvider textProvider)
+                                   IMvxTextProvider textProvider,
+                                   IMvxLog log = null)
         {
+            _log = log;
             _generalNamespaceKey = generalNamespaceKey;
             _rootFolderForResources = rootFolderForResources;
             _textLoader = textLoader;

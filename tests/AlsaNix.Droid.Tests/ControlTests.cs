@@ -68,6 +68,17 @@ namespace AlsaNix.Droid.Tests
 		}
 
 		[Fact]
+		public void RangeTimePickerDialogKeepsTheStartTimeWhenTheFirstChangeIsPastTheMaximum()
+		{
+			var dialog = new RangeTimePickerDialog(Application.Context, null, 10, 0, true);
+			dialog.SetMax(12, 30);
+			var picker = (TimePicker)dialog.ContentView;
+
+			picker.SetTime(13, 0);
+			Assert.Equal((10, 0), (picker.Hour, picker.Minute));
+		}
+
+		[Fact]
 		public void TallevioRadioButtonUnchecksOnASecondTap()
 		{
 			var group = new RadioGroup(Application.Context);

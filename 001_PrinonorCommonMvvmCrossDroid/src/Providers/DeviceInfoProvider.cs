@@ -60,11 +60,11 @@ namespace Prinonor.Common.MvvmCross.Droid.Providers
         /// <summary>
         /// Only the first two numbers of the version name are kept, and the build code becomes the
         /// third part. For example, "2.5.1" with build 42 gives 2.5.42. A name that does not start
-        /// with digits gives 0.0.build.
+        /// with two numbers joined by a dot gives 0.0.build.
         /// </summary>
         private Version ParseVersionName(string versionName, int build)
         {
-            var versionFormat = Regex.Match(versionName, "^([0-9]+).([0-9]+)");
+            var versionFormat = Regex.Match(versionName, "^([0-9]+)\\.([0-9]+)");
             return versionFormat.Success
                 ? new Version(int.Parse(versionFormat.Groups[1].Value), int.Parse(versionFormat.Groups[2].Value), build)
                 : new Version(0, 0, build);

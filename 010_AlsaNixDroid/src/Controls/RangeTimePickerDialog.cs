@@ -21,6 +21,9 @@ namespace AlsaNix.Droid.Controls
         public RangeTimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) :
             base(context, callBack, hourOfDay, minute, is24HourView)
         {
+            _currentHour = hourOfDay;
+            _currentMinute = minute;
+
             try
             {
                 // Reads the private mTimePicker field of the platform TimePickerDialog by
@@ -74,8 +77,7 @@ namespace AlsaNix.Droid.Controls
             // Resets the picker to the accepted time, undoing an out-of-range change.
             UpdateTime(_currentHour, _currentMinute);
 
-            // Minutes are not zero-padded, so 9:05 shows as "9:5".
-            SetTitle($@"{_currentHour}:{_currentMinute}");
+            SetTitle($@"{_currentHour}:{_currentMinute:00}");
         }
     }
 }

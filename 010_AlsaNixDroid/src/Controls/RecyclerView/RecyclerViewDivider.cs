@@ -47,16 +47,16 @@ namespace AlsaNix.Droid.Controls.RecyclerView
                 // Includes translation so dividers follow rows during item animations.
                 int translationY = (int)child.TranslationY;
 
+                var rowLeft = left;
                 if (!DoShowDivider(adapter, parameter, parent))
                 {
-                    // Sets left to right, giving a zero-width divider; left stays there for all
-                    // following rows.
-                    left = right;
+                    // Sets this row's left to right, giving a zero-width divider.
+                    rowLeft = right;
                 }
 
                 top = child.Bottom + parameter.BottomMargin + translationY;
                 bottom = top + _divider.IntrinsicHeight;
-                _divider.SetBounds(left, top, right, bottom);
+                _divider.SetBounds(rowLeft, top, right, bottom);
                 _divider.Draw(c);
             }
         }

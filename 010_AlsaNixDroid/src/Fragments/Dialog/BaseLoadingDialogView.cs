@@ -5,6 +5,7 @@ using Android.Views;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Droid.Support.V4;
+using Prinonor.Common.Debugging;
 using Prinonor.Common.MvvmCross;
 using Prinonor.Common.MvvmCross.ViewModels;
 using AlsaNix.Core.ViewModels.Base;
@@ -54,14 +55,13 @@ namespace AlsaNix.Droid.Fragments.Dialog
 
                 return view;
             }
-#pragma warning disable CS0168 // Variable wird deklariert, aber nie verwendet
             catch (Exception e)
-#pragma warning restore CS0168 // Variable wird deklariert, aber nie verwendet
             {
+                Logger.Error("Could not create the dialog view! " + e);
             }
 
-            // Any exception during inflate or binding ends here and the dialog gets no content
-            // view.
+            // Any exception during inflate or binding is logged here and the dialog gets no
+            // content view.
             return null;
         }
 
