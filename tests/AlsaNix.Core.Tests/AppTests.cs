@@ -48,17 +48,21 @@ namespace AlsaNix.Core.Tests
 			using var app = new BackendApp();
 			var caregivers = Mvx.IoCProvider.IoCConstruct<CaregiverSelectionViewModel>();
 			var filter = Mvx.IoCProvider.IoCConstruct<LogFilterViewModel>();
+			var login = Mvx.IoCProvider.IoCConstruct<StaffLoginPopupViewModel>();
 			caregivers.CloseCompletionSource = new TaskCompletionSource<object>();
 			filter.CloseCompletionSource = new TaskCompletionSource<object>();
+			login.CloseCompletionSource = new TaskCompletionSource<object>();
 
 			caregivers.ViewDestroy(false);
 			filter.ViewDestroy(false);
-			Assert.False(caregivers.CloseCompletionSource.Task.IsCompleted || filter.CloseCompletionSource.Task.IsCompleted);
+			login.ViewDestroy(false);
+			Assert.False(caregivers.CloseCompletionSource.Task.IsCompleted || filter.CloseCompletionSource.Task.IsCompleted || login.CloseCompletionSource.Task.IsCompleted);
 
 			caregivers.ViewDestroy();
 			filter.ViewDestroy();
+			login.ViewDestroy();
 			Assert.Equal(0, caregivers.CloseCompletionSource.Task.Result);
-			Assert.True(filter.CloseCompletionSource.Task.IsCanceled);
+			Assert.True(filter.CloseCompletionSource.Task.IsCanceled && login.CloseCompletionSource.Task.IsCanceled);
 		}
 
 		[Fact]

@@ -67,14 +67,14 @@ namespace AlsaNix.Core.ViewModels
 
 		public override void ViewDestroy(bool viewFinishing = true)
 		{
-			// Cancels the pending completion when the view closes before a result was set, so an
-			// awaiting caller is not left waiting.
-			if (CloseCompletionSource != null && !CloseCompletionSource.Task.IsCompleted && !CloseCompletionSource.Task.IsFaulted)
+			// Cancels the pending completion when the view is finished before a result was set, so
+			// an awaiting caller is not left waiting; a view that is only recreated keeps it pending.
+			if (viewFinishing && CloseCompletionSource != null && !CloseCompletionSource.Task.IsCompleted && !CloseCompletionSource.Task.IsFaulted)
 			{
 				CloseCompletionSource?.TrySetCanceled();
 			}
 
-			base.ViewDestroy();
+			base.ViewDestroy(viewFinishing);
 		}
 		
 		protected override async Task OnLoginSuccessful(DbActiveStaff activeStaff)
