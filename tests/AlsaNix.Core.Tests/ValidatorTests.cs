@@ -6,6 +6,8 @@ using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Items;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Validators;
+using MvvmCross.Plugin.FieldBinding;
+using Prinonor.Questionnaire.MvvmCross.Fields;
 using Prinonor.Questionnaire.Validation;
 using Xunit;
 
@@ -53,6 +55,32 @@ namespace AlsaNix.Core.Tests
 			Assert.Null(conditional.Validate("abcd"));
 			enabled = true;
 			Assert.Equal("long", Key(conditional.Validate("abcd")));
+		}
+
+		[Fact]
+		public void Warning_IsTheFirstErrorOfItsValidators()
+		{
+			var field = new NC<int?>(7);
+			var warning = new ValidationNc<int?>(field, new List<IValueValidator<int?>> { new BetweenValidator(0, 9, true), new BetweenValidator(0, 5, true, "high") });
+
+			warning.Validate();
+
+			Assert.Equal("high", Key(warning.Value));
+		}
+
+		[Fact]
+		public void RadioAndText_WantsAChoiceWhenMandatory_AndStoresOneSetFromOutside()
+		{
+			var question = new Question { Id = 1, Area = "A", Content = "1,2,+text", Raster = 2, Text2 = "Nein\r\nJa, welche:", Obligatory = true };
+			var field = new QuestionnaireRadioAndTextInput(question, new Answer(), AnswerSource.Wert, () => { }, null, 2);
+
+			Assert.Equal("questionnaire_general_FieldMustNotBeEmpty", Key(field.Value.Validate().FirstOrDefault()));
+			field.AnswerValue = "2";
+			Assert.Equal("questionnaire_general_FieldMustNotBeEmpty", Key(field.Value.Validate().FirstOrDefault()));
+			field.AnswerValue = "1";
+			Assert.Empty(field.Value.Validate());
+			field.SetAnswerValue("2");
+			Assert.Equal("2", field.RawAnswer.Wert);
 		}
 
 		[Fact]

@@ -76,7 +76,7 @@ namespace AlsaNix.Core.Extensions
         }
 
         /// <summary>
-        /// The range count is to - from, so "0-4" gives 4 even though AnswerValues yields 5 items.
+        /// The range count includes both bounds, so "0-4" gives 5, as AnswerValues yields 5 items.
         /// </summary>
         public static int InhaltRadioAnswerCount(this Question question)
         {
@@ -90,7 +90,7 @@ namespace AlsaNix.Core.Extensions
                 int from = int.Parse(split[0]);
                 int to = int.Parse(split[1]);
 
-                return to - from;
+                return to - from + 1;
             }
 
             // Same comma split as AnswerValues, so the two agree in this case.

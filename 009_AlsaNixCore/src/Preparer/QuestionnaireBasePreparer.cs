@@ -84,7 +84,7 @@ namespace AlsaNix.Core.Preparer
         /// </summary>
         void UpdateListeners(TallevioQuestionnaire questionnaire)
         {
-            var root = questionnaire.Root;
+            var root = questionnaire?.Root;
             if (root == null)
                 return;
 
@@ -153,7 +153,7 @@ namespace AlsaNix.Core.Preparer
 
         Answer CreateRawAnswer()
         {
-            return Answer.New();
+            return new AnswerType {Id = Answer.GeneralAppID};
         }
 
         Answer GetRawAnswer(Question rawBasisFrage, QuestionnairePrepareParameter parameter)

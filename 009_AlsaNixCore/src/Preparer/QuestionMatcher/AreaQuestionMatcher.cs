@@ -25,9 +25,9 @@ namespace AlsaNix.Core.Preparer.QuestionMatcher
 			_area = area;
 			_sequenceNumber = sequenceNumber;
 			_subSequenceNumber = subSequenceNumber - 'a' + 1;
-			// Checks the converted value, so 'a'..'y' pass (1..25). Letters below 'a' give
-			// negative values and fail.
-			Prinonor.Common.SimpleContracts.Requires((_subSequenceNumber >= 0) && (_subSequenceNumber <= 'z' - 'a'),
+			// Checks the converted value, so 'a'..'z' pass (1..26). Characters below 'a' give
+			// zero or negative values and fail.
+			Prinonor.Common.SimpleContracts.Requires((_subSequenceNumber >= 1) && (_subSequenceNumber <= 'z' - 'a' + 1),
 				"Incorrect value for subSequenceNumber");
 		}
 

@@ -53,7 +53,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             Answer rawAnswer,
             AnswerSource source,
             Action updateAction,
-            Instance.IQuestionnaireEntry parent) : base(parent, Parse(rawAnswer.Wert))
+            Instance.IQuestionnaireEntry parent) : base(parent, Parse(source.Get(rawAnswer)))
         {
             Source = source.NotNull();
 
@@ -63,7 +63,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
             // Sets the parsed value again after the base constructor, before the change handler is
             // attached, so loading never calls the update action.
-            Value.Value = Parse(rawAnswer.Wert);
+            Value.Value = Parse(Source.Get(rawAnswer));
             Value.ImmediateChanged += Value_Changed;
 
             if (RawQuestion.Obligatory)
@@ -130,7 +130,10 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
         public class Blueprint : TallevioQuestionBlueprint<DateTime?>
         {
-            public AnswerSource Source { get; set; } = AnswerSource.Wert;
+            public Blueprint()
+            {
+                Source = AnswerSource.Wert;
+            }
 
             internal override BaseMvxQuestion<DateTime?> BuildInternal(Instance.IQuestionnaireEntry parent)
             {
@@ -184,9 +187,9 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
         public Answer PrepareRawAnswer()
         {
-            // Writes back in the same format that Parse reads, so a saved answer loads again
-            // unchanged; a null value is passed on as null.
-            Source.Set(RawAnswer, Value.Value?.ToString(IsDateTime ?  "dd.M.yyyy HH:mm" : "dd.M.yyyy"));
+            // Writes back in the same format and culture that Parse reads, so a saved answer loads
+            // again unchanged; a null value is passed on as null.
+            Source.Set(RawAnswer, Value.Value?.ToString(IsDateTime ?  "dd.M.yyyy HH:mm" : "dd.M.yyyy", CultureInfo.InvariantCulture));
             return RawAnswer;
         }
 

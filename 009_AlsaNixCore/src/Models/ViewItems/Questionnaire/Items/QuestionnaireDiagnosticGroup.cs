@@ -52,9 +52,10 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             }
             else if ("1".Equals(MainQuestion.Value.Value))
             {
-                // Adds without checking whether it is already present, so this relies on the value
-                // changing from "0" to "1" and not being set to "1" twice.
-                Add(_dependentQuestion);
+                // Adds only while the follow-up is missing, so a "1" after a cleared "1" does not
+                // add it twice.
+                if (Count == 1)
+                    Add(_dependentQuestion);
             }
         }
 

@@ -40,7 +40,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             Instance.IQuestionnaireEntry parent) : base(
             parent,
             "questionnaire_validation_novalue",
-            rawAnswer.Wert)
+            answerSource.Get(rawAnswer))
         {
             Source = answerSource.NotNull();
 

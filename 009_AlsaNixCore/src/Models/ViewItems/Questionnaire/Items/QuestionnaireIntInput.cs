@@ -31,7 +31,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
         public QuestionnaireIntInput(Models.Database.User.Questionnaire.Question rawQuestion, Answer rawAnswer,
             AnswerSource source, Action updateAction, List<IValueValidator<int?>> warningValidators, IQuestionnaireEntry parent)
-            : base(parent, "questionnaire_validation_novalue", rawAnswer.Wert)
+            : base(parent, "questionnaire_validation_novalue", source.Get(rawAnswer))
         {
             RawQuestion = rawQuestion.NotNull();
             RawAnswer = rawAnswer.NotNull();

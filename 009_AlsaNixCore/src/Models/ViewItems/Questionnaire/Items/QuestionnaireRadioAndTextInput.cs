@@ -55,8 +55,8 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         {
             if (RawQuestion.Obligatory)
             {
-                // The text counts as mandatory only while the text field is shown. Picking any
-                // other choice skips the check.
+                // With no choice picked, or while the text field is shown, the answer is
+                // mandatory. Picking any other choice skips the check.
                 var validator = new ConditionalValidator<string>(new MandatoryFieldValidator<string>("questionnaire_general_FieldMustNotBeEmpty"),
                     ShouldValidate);
                 Value.AddValidator(validator);
@@ -65,7 +65,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
         private bool ShouldValidate()
         {
-            return ShowTextField.Value;
+            return ShowTextField.Value || SelectedItem.Value == null;
         }
 
         private void InitRadioButtons()
@@ -146,9 +146,9 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 // leaves nothing selected.
                 if (int.TryParse(value, out int number))
                 {
-                    // Free text is kept only while the field is open, so stale text is dropped
-                    // when a plain choice is set.
-                    if (!ShowTextField.Value)
+                    // Free text is kept only for the choice that opens the field, so stale text
+                    // is dropped when a plain choice is set.
+                    if (ShowTextFieldIf != number)
                     {
                         Value.Value = null;
                     }
@@ -178,7 +178,8 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
         public override void SetAnswerValue(string value)
         {
-            base.PrepareRawAnswer();
+            var rawAnswer = base.PrepareRawAnswer();
+            rawAnswer.Wert = value;
         }
     }
 }

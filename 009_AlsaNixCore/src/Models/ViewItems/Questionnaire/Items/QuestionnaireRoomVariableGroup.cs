@@ -87,17 +87,17 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 			// shows five copies.
 			for (var i = 0; i < System.Math.Min(nummerOfEntries, 5); i++)
 			{
-				// Each blueprint must build an ITallevioQuestion. Otherwise the cast yields null
-				// and setting its source throws.
+				// The source is set on the blueprints before they build, so each copy loads its
+				// value from its own slot. Each blueprint must build an ITallevioQuestion.
+				foreach (var blueprint in _questionnaireEntryBlueprints.OfType<TallevioQuestionBlueprint>())
+					SetAnswerSource(blueprint, i);
 				var currentQuestions = _questionnaireEntryBlueprints.Select(blueprint => blueprint.Build(this) as ITallevioQuestion).ToList();
-				foreach (var question in currentQuestions)
-					SetAnswerSource(question, i);
 				
 				_visibleChildren.AddRange(currentQuestions);
 			}
 		}
 
-		private void SetAnswerSource(ITallevioQuestion question, int i)
+		private void SetAnswerSource(TallevioQuestionBlueprint question, int i)
 		{
 			// Copy 0 reads and writes Wert, and copies 1 to 4 use Extension1 to Extension4.
 			switch (i)

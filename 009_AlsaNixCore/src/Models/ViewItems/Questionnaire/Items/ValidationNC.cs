@@ -27,8 +27,9 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
 		public void Validate()
 		{
-			// Value is the first validator's result alone. Null or empty validators give null.
-			Value = _validators?.Select(v => v.Validate(_field.Value)).FirstOrDefault();
+			// Value is the first error of the validators in order. Null or empty validators give
+			// null.
+			Value = _validators?.Select(v => v.Validate(_field.Value)).FirstOrDefault(error => error != null);
 		}
 	}
 

@@ -26,7 +26,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Validators
                 return null;
             }
 
-            if (!IsEmptyValueValid && !string.IsNullOrEmpty(value))
+            if (!string.IsNullOrEmpty(value))
             {
                 if (value.Length > 1)
                 {
