@@ -54,6 +54,7 @@ namespace AlsaNix.Core.Tests
 			Assert.Equal(new[] { false, true }, pages[0].OfType<QuestionnaireTextInput>().Select(t => t.IsMultiline));
 			var radio = (QuestionnaireRadioButton) pages[0][2];
 			Assert.Equal("2", radio.SelectedItem.Value.AnswerValue);
+			Assert.Equal("2", ((QuestionnaireFormsTextCalculatedOutput) pages[0][3]).Value.Value);
 			radio.SelectedItem.Value = radio.Items[2];
 			Assert.Equal("3", ((QuestionnaireFormsTextCalculatedOutput) pages[0][3]).Value.Value);
 			Assert.Equal(8, answers.AllAnswers.Count);

@@ -49,8 +49,9 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
         public void SetValue(TallevioQuestionnaire questionnaire)
         {
-            // On load, totals the stored answers; NotifyChange totals the current values instead.
-            ExtractValue(questionnaire, (QuestionnaireRadioButton button) => button.RawAnswer.Wert);
+            // On load, totals the stored answers, each from its button's slot; NotifyChange totals
+            // the current values instead.
+            ExtractValue(questionnaire, (QuestionnaireRadioButton button) => button.Source.Get(button.RawAnswer));
         }
 
         public void NotifyChange(TallevioQuestionnaire questionnaire)
