@@ -57,6 +57,9 @@ namespace AlsaNix.Droid.Tests
 			dialog.SetMax(12, 30);
 			var picker = (TimePicker)dialog.ContentView;
 
+			picker.SetTime(13, 0);
+			Assert.Equal((10, 0), (picker.Hour, picker.Minute));
+
 			picker.SetTime(12, 30);
 			picker.SetTime(12, 31);
 			Assert.Equal((12, 30), (picker.Hour, picker.Minute));
@@ -65,17 +68,6 @@ namespace AlsaNix.Droid.Tests
 			picker.SetTime(13, 0);
 			Assert.Equal((11, 45), (picker.Hour, picker.Minute));
 			Assert.Equal("11:45", dialog.Title);
-		}
-
-		[Fact]
-		public void RangeTimePickerDialogKeepsTheStartTimeWhenTheFirstChangeIsPastTheMaximum()
-		{
-			var dialog = new RangeTimePickerDialog(Application.Context, null, 10, 0, true);
-			dialog.SetMax(12, 30);
-			var picker = (TimePicker)dialog.ContentView;
-
-			picker.SetTime(13, 0);
-			Assert.Equal((10, 0), (picker.Hour, picker.Minute));
 		}
 
 		[Fact]
