@@ -25,7 +25,7 @@ namespace AlsaNix.Core.Tests
 	/// <summary>
 	/// Starts the app as the platform setup does: a fresh IoC container, the databases in a new
 	/// temporary folder, the platform's registrations (device info and popups as test versions,
-	/// HTTP, messenger, the translations from 010's assets), then App.Initialize.
+	/// HTTP, messenger, the translations from AlsaNix.Droid's assets), then App.Initialize.
 	/// </summary>
 	public sealed class AppFixture : IDisposable
 	{

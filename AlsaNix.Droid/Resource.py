@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-# Build step of 010 (run by Resource.targets): Debian's aapt makes R.java from Resources/ and the
+# Build step of AlsaNix.Droid (run by Resource.targets): Debian's aapt makes R.java from Resources/ and the
 # manifest, and this turns it into the C# class AlsaNix.Droid.Resource with Xamarin's class names.
 # Usage: Resource.py <Resources dir> <AndroidManifest.xml> <output .cs> <work dir> <namespace>
 import os
