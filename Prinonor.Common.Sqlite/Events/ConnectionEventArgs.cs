@@ -11,7 +11,7 @@ namespace Prinonor.Common.Sqlite.Events
         /// Throws when the connection is null.
         /// </summary>
         public ConnectionEventArgs(SQLiteAsyncConnectionExt connection) {
-            SimpleContracts.RequiresNotNull((object)connection, "connection");
+            SimpleContracts.RequiresNotNull(connection, "connection");
             this.connection = connection;
         }
     }

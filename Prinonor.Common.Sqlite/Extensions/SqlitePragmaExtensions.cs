@@ -15,8 +15,8 @@ namespace Prinonor.Common.Sqlite.Extensions
         /// <exception cref="PragmaException">When an error occurs in getting the pragma</exception>
         public static async Task<T> GetPragma<T>(this SQLiteAsyncConnection connection, string pragma) {
             // Preconditions
-            SimpleContracts.RequiresNotNull((object)connection, "connection");
-            SimpleContracts.RequiresNotNull((object)pragma, "pragma");
+            SimpleContracts.RequiresNotNull(connection, "connection");
+            SimpleContracts.RequiresNotNull(pragma, "pragma");
 
             // Try to get it
             T result;
@@ -41,11 +41,11 @@ namespace Prinonor.Common.Sqlite.Extensions
         /// <exception cref="PragmaException">When an error occurs in setting the pragma</exception>
         public static async Task SetPragma<T>(this SQLiteAsyncConnection connection, string pragma, T value) {
             // Preconditions
-            SimpleContracts.RequiresNotNull((object)connection, "connection");
-            SimpleContracts.RequiresNotNull((object)pragma, "pragma");
+            SimpleContracts.RequiresNotNull(connection, "connection");
+            SimpleContracts.RequiresNotNull(pragma, "pragma");
             // The value is written into the SQL text through its ToString. A null value is
             // rejected before any statement runs.
-            SimpleContracts.RequiresNotNull((object)value, "value");
+            SimpleContracts.RequiresNotNull(value, "value");
             // Try to set it
             try {
                 T result = await connection.ExecuteScalarAsync<T>($"pragma {pragma} = {value}");

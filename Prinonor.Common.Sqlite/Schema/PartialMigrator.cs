@@ -27,7 +27,7 @@ namespace Prinonor.Common.Sqlite.Schema
         /// <param name="discoveryAssembly">The assembly to use to discover the migrators to use</param>
         public PartialMigrator(Assembly discoveryAssembly, string namespaceFilter = null) : this(new[] { discoveryAssembly }, namespaceFilter) {
             // Assembly is not null
-            SimpleContracts.RequiresNotNull((object)discoveryAssembly, "discoveryAssembly");
+            SimpleContracts.RequiresNotNull(discoveryAssembly, "discoveryAssembly");
             _discoveryAssemblies = new List<Assembly>() { discoveryAssembly };
             _namespaceFilter = namespaceFilter;
         }
@@ -35,7 +35,7 @@ namespace Prinonor.Common.Sqlite.Schema
         /// <param name="discoveryAssemblies">The assemblies to use to discover the migrators to use</param>
         private PartialMigrator(IEnumerable<Assembly> discoveryAssemblies, string namespaceFilter = null) {
             // Sequence is not null
-            SimpleContracts.RequiresNotNull((object)discoveryAssemblies, "discoveryAssemblies");
+            SimpleContracts.RequiresNotNull(discoveryAssemblies, "discoveryAssemblies");
             _discoveryAssemblies = discoveryAssemblies.ToList();
             // We must make sure all the sequence's items are not null
             for (int index = 0; index < _discoveryAssemblies.Count; index++) {

@@ -27,7 +27,7 @@ namespace Prinonor.Common.Sqlite.Schema
         /// <param name="modelTypes">List of model types to manage</param>
         /// <param name="targetSchemaVersion">The schema version that this manager is designed to work with</param>
         public SchemaManager(IEnumerable<Type> modelTypes, uint targetSchemaVersion = 0) {
-            SimpleContracts.RequiresNotNull((object)modelTypes, "modelTypes");
+            SimpleContracts.RequiresNotNull(modelTypes, "modelTypes");
             // model is not null, but could already be an IList
             if (!(modelTypes is IList<Type> types))
                 types = modelTypes.ToList();
