@@ -10,10 +10,10 @@ namespace Prinonor.Common.Sqlite.Database
 		public SQLiteConnectionWithLock SynchronousConnection => this.GetConnection();
 
 		// Added to avoid downcasting
-		public TableMapping GetMapping<T>() => ((SQLiteConnection)SynchronousConnection).GetMapping<T>();
+		public TableMapping GetMapping<T>() => SynchronousConnection.GetMapping<T>();
 
         // Added to avoid downcasting
-		public TableMapping GetMapping(Type type, CreateFlags createFlags = CreateFlags.None) => ((SQLiteConnection)SynchronousConnection).GetMapping(type, createFlags);
+		public TableMapping GetMapping(Type type, CreateFlags createFlags = CreateFlags.None) => SynchronousConnection.GetMapping(type, createFlags);
 
         /// <summary>
         /// Wraps a locking connection so the synchronous connection stays reachable.

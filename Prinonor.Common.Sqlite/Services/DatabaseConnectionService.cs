@@ -127,7 +127,7 @@ namespace Prinonor.Common.Sqlite.Services
 		private void TryCloseConnection(SQLiteAsyncConnectionExt asyncConnection)
 		{
 			// No choice we have to block we have no async close method
-			try { ((SQLiteConnection)asyncConnection.SynchronousConnection).Close(); }
+			try { asyncConnection.SynchronousConnection.Close(); }
 			catch (Exception e) { Logger.Warning("Could not close Database Connection! " + e); }
 		}
 
