@@ -114,7 +114,7 @@ namespace Prinonor.Common.Sqlite.Schema
                     // asynchronous create.
                     if (!connection.TableExists(type)) {
                         // Existing tables are left untouched, missing ones are created as mapped by the type
-                        CreateTablesResult result = await connection.CreateTablesAsync(SQLite.CreateFlags.None, type).ConfigureAwait(false);
+                        await connection.CreateTablesAsync(SQLite.CreateFlags.None, type).ConfigureAwait(false);
                     }
                 }
                 catch (Exception ex) {
