@@ -4,7 +4,7 @@ using System;
 namespace Prinonor.Common.Sqlite.Schema
 {
 	/// <summary>
-	/// Marks an <see cref="IMigration"/> that will run to migrate to the schema version
+	/// Marks an <see cref="ISchemaMigrator"/> that will run to migrate to the schema version
 	/// defined with <see cref="TargetVersion"/>
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Class)]
