@@ -68,14 +68,14 @@ namespace Prinonor.ContentModel.Threading
             // own lock, but the shared array is not.
             return () =>
             {
-                var p = 0;
+                var completed = 0;
                 for (var w = 0; w < _concurrency; w++)
                 {
                     var state = workers[w].GetProgress();
-                    p += state.Completed;
+                    completed += state.Completed;
                     subProgress[w] = state.StepState;
                 }
-                progress.Report(new ProgressState(p, totalSteps, new List<ProgressState>(subProgress)));
+                progress.Report(new ProgressState(completed, totalSteps, new List<ProgressState>(subProgress)));
             };
         }
 
