@@ -119,7 +119,7 @@ namespace Prinonor.ContentModel.Threading
                     catch (InvalidOperationException) { break; }
                     // The visitor's result is not stored; elements are expected to be changed in
                     // place.
-                    var listEntry = await _func.Run(work.Param, _ct, progress).AnyContext();
+                    await _func.Run(work.Param, _ct, progress).AnyContext();
                     Interlocked.Increment(ref _completed);
                     // Clears this worker's sub-progress after its completed count has already gone
                     // up.
