@@ -10,7 +10,7 @@ namespace AlsaNix.Core.Preparer.QuestionMatcher
 	{
 		public bool Matches(Question rawQuestion)
 		{
-			return rawQuestion.GetContentType() == ContentType.RasterAndText && rawQuestion.QType == 4;
+			return rawQuestion.GetContentType() == ContentType.RasterAndText && rawQuestion.QType == QuestionType.Checkbox;
 		}
 	}
 }

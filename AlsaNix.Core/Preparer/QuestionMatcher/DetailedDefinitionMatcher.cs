@@ -13,7 +13,7 @@ namespace AlsaNix.Core.Preparer.QuestionMatcher
 		{
 			// Matches only when Item ends with "I" and QType is 3. A null Item or a null QType
 			// gives false.
-			return rawQuestion.Item?.EndsWith("I") == true && rawQuestion.QType.HasValue && rawQuestion.QType.Value == 3;
+			return rawQuestion.Item?.EndsWith("I") == true && rawQuestion.QType.HasValue && rawQuestion.QType.Value == QuestionType.TextInput;
 		}
 	}
 }

@@ -157,7 +157,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 // the same min and max bounds are used for both.
                 switch (q.QType)
                 {
-                    case 1:
+                    case QuestionType.Integer:
                         return new QuestionnaireIntInput.Blueprint()
                         {
                             ParsedWarningValidators = new List<IValueValidator<int?>>
@@ -166,7 +166,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                             }
                         };
 
-                    case 2:
+                    case QuestionType.FloatingPoint:
                         return new QuestionnaireFloatInput.Blueprint()
                         {
                             ParsedWarningValidators = new List<IValueValidator<float?>>
