@@ -2,6 +2,7 @@ using System;
 using Prinonor.Common;
 using Prinonor.Questionnaire.Instance;
 using Prinonor.Questionnaire.MvvmCross.Fields;
+using AlsaNix.Core.Models.Database;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Items;
 
@@ -25,7 +26,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire
 		/// <summary>
 		/// A Codtr of "0" locks the answer. Any other value, including null, leaves it editable.
 		/// </summary>
-		public bool IsEditable => RawAnswer.Codtr != "0";
+		public bool IsEditable => RawAnswer.Codtr != TransferCode.Questionnaire.Locked;
 		public Question RawQuestion { get; }
 		public Answer RawAnswer { get; }
 		public Action UpdateAction { get; }

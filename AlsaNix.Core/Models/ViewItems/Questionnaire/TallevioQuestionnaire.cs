@@ -1,6 +1,7 @@
 using System.Linq;
 using Prinonor.Common.Debugging;
 using Prinonor.Questionnaire.Instance;
+using AlsaNix.Core.Models.Database;
 using AlsaNix.Core.Preparer.QuestionMatcher;
 
 namespace AlsaNix.Core.Models.ViewItems.Questionnaire
@@ -30,7 +31,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire
 			if (firstUnansweredQuestion == null)
 				return true;
 			// Completed only when that first answer's Codtr is "1" or "4".
-			return firstUnansweredQuestion.RawAnswer.Codtr == "1" || firstUnansweredQuestion.RawAnswer.Codtr == "4";
+			return firstUnansweredQuestion.RawAnswer.Codtr == TransferCode.Questionnaire.Complete || firstUnansweredQuestion.RawAnswer.Codtr == TransferCode.Questionnaire.CompleteAndReadyToSync;
 		}
 
 		/// <summary>

@@ -13,6 +13,7 @@ using MvvmCross.Localization;
 using MvvmCross.Plugin.FieldBinding;
 using AlsaNix.Core.Commands;
 using AlsaNix.Core.Extensions;
+using AlsaNix.Core.Models.Database;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Validators;
 using AlsaNix.Core.Services.Popup;
@@ -36,7 +37,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         /// A Codtr of "0" marks the answer read-only; any other value, null included, leaves it
         /// editable.
         /// </summary>
-        public bool IsEditable => RawAnswer.Codtr != "0";
+        public bool IsEditable => RawAnswer.Codtr != TransferCode.Questionnaire.Locked;
 
         public string Format
         {

@@ -6,6 +6,7 @@ using Prinonor.Questionnaire.MvvmCross.Fields;
 using Prinonor.Questionnaire.Validation;
 using MvvmCross.Plugin.FieldBinding;
 using AlsaNix.Core.Extensions;
+using AlsaNix.Core.Models.Database;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Validators;
 using IValueValidator = Prinonor.Questionnaire.MvvmCross.Fields.IValueValidator<float?>;
@@ -58,7 +59,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             AddValidators();
         }
 
-        public bool IsEditable => RawAnswer.Codtr != "0";
+        public bool IsEditable => RawAnswer.Codtr != TransferCode.Questionnaire.Locked;
 
         private void AddValidators()
         {

@@ -4,6 +4,7 @@ using Prinonor.Questionnaire.Instance;
 using Prinonor.Questionnaire.MvvmCross.Fields;
 using MvvmCross.Plugin.FieldBinding;
 using AlsaNix.Core.Extensions;
+using AlsaNix.Core.Models.Database;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Validators;
 using System;
@@ -55,7 +56,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         /// <summary>
         /// Answers whose Codtr is "0" are read-only.
         /// </summary>
-        public bool IsEditable => RawAnswer.Codtr != "0";
+        public bool IsEditable => RawAnswer.Codtr != TransferCode.Questionnaire.Locked;
 
         private void ParsedValue_Changed(object sender, EventArgs e)
         {

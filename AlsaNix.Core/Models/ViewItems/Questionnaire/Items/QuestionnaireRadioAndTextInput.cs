@@ -4,6 +4,7 @@ using MvvmCross.Commands;
 using MvvmCross.Plugin.FieldBinding;
 using AlsaNix.Core.Exceptions;
 using AlsaNix.Core.Extensions;
+using AlsaNix.Core.Models.Database;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Validators;
 using System;
@@ -111,7 +112,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
         public string Description => "";
 
-        public bool IsEditable => RawAnswer.Codtr != "0";
+        public bool IsEditable => RawAnswer.Codtr != TransferCode.Questionnaire.Locked;
 
         public int ShowTextFieldIf { get; }
 

@@ -9,6 +9,7 @@ using AlsaNix.Core.Extensions;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Validators;
 using System;
 using System.Collections.Generic;
+using AlsaNix.Core.Models.Database;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using Prinonor.MvvmCross.Plugins.Localisation;
 
@@ -33,7 +34,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         public readonly INC<QuestionnaireRadioButtonItem> SelectedItem;
         public readonly List<QuestionnaireRadioButtonItem> Items = new List<QuestionnaireRadioButtonItem>();
 
-        public bool IsEditable => RawAnswer.Codtr != "0";
+        public bool IsEditable => RawAnswer.Codtr != TransferCode.Questionnaire.Locked;
 
         public QuestionnaireRadioButton(Models.Database.User.Questionnaire.Question rawQuestion, Answer rawAnswer, AnswerSource source, Action updateAction, IQuestionnaireEntry parent)
             : base(rawQuestion, rawAnswer, updateAction, parent)

@@ -4,6 +4,7 @@ using Prinonor.Questionnaire.Instance;
 using Prinonor.Questionnaire.MvvmCross.Fields;
 using MvvmCross.Plugin.FieldBinding;
 using AlsaNix.Core.Extensions;
+using AlsaNix.Core.Models.Database;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Validators;
 
@@ -17,7 +18,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 		/// <summary>
 		/// The checkbox is locked when the stored answer's Codtr is "0".
 		/// </summary>
-		public bool IsEditable => RawAnswer.Codtr != "0";
+		public bool IsEditable => RawAnswer.Codtr != TransferCode.Questionnaire.Locked;
 		public readonly INC<bool> Checkbox = new NC<bool>();
 
 		public QuestionnaireSingleCheckbox(Question rawQuestion, Answer rawAnswer, AnswerSource source, Action updateAction, IQuestionnaireEntry parent) : base(rawQuestion, rawAnswer, updateAction, parent, false)

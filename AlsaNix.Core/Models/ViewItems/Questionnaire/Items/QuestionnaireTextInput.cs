@@ -3,6 +3,7 @@ using Prinonor.Common;
 using Prinonor.Questionnaire.Instance;
 using Prinonor.Questionnaire.MvvmCross.Fields;
 using AlsaNix.Core.Extensions;
+using AlsaNix.Core.Models.Database;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Models.ViewItems.Questionnaire.Validators;
 
@@ -15,7 +16,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 		/// <summary>
 		/// Both conditions are needed. Editable stays false until the blueprint sets it.
 		/// </summary>
-		public bool IsEditable => RawAnswer.Codtr != "0" && Editable;
+		public bool IsEditable => RawAnswer.Codtr != TransferCode.Questionnaire.Locked && Editable;
 
 		public QuestionnaireTextInput(Question rawQuestion, Answer rawAnswer, AnswerSource answerSource, Action updateAction, IQuestionnaireEntry parent, bool isMultiline = false, int maxLength = 0) : base(rawQuestion, rawAnswer, updateAction, parent)
 		{
