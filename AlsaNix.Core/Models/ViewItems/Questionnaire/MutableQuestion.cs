@@ -43,7 +43,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire
 		/// </summary>
 		public void RegisterUpdateAction<T>(global::MvvmCross.Plugin.FieldBinding.INC<T> field)
 		{
-			((global::MvvmCross.Plugin.FieldBinding.INotifyChange) field).Changed += Field_Changed;
+			field.Changed += Field_Changed;
 		}
 
 		public virtual void SetAnswerValue(string value)

@@ -45,7 +45,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         }
         public bool DisableFuture { get; set; }
 
-        public string SetDateText => ((MvxLanguageBinder)EventedLanguageBinder.Default).GetText("questionnaire_general_setdatetext");
+        public string SetDateText => EventedLanguageBinder.Default.GetText("questionnaire_general_setdatetext");
 
         public readonly INC<ValidationError> Warning = new NC<ValidationError>();
 
