@@ -382,8 +382,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             // cannot fix it here.
             if (string.IsNullOrWhiteSpace(a.Wert))
             {
-                var p = param.Patient;
-                a.Wert = p.Firstname;
+                a.Wert = param.Patient.Firstname;
             }
 
             return new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
@@ -401,8 +400,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             // Same as FirstName but for the last name, stored in Wert.
             if (string.IsNullOrWhiteSpace(a.Wert))
             {
-                var p = param.Patient;
-                a.Wert = p.Lastname;
+                a.Wert = param.Patient.Lastname;
             }
 
             return new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)
@@ -421,8 +419,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             // Wert on the same answer.
             if (string.IsNullOrWhiteSpace(a.Extension1))
             {
-                var p = param.Patient;
-                a.Extension1 = p.Lastname;
+                a.Extension1 = param.Patient.Lastname;
             }
 
             return new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0)

@@ -26,8 +26,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
             public IQuestionnaireEntry Build(IQuestionnaireEntry parent)
             {
-                var entry = new QuestionnaireFormsInvisibleEntry(parent, _rawQuestion, _rawAnswer);
-                return entry;
+                return new QuestionnaireFormsInvisibleEntry(parent, _rawQuestion, _rawAnswer);
             }
         }
 

@@ -74,15 +74,13 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         /// </summary>
         public Models.Database.User.Questionnaire.Answer PrepareRawAnswer()
         {
-            var rawAnswer = RawAnswer;
-            Source.Set(rawAnswer, Value.Value);
-            return rawAnswer;
+            Source.Set(RawAnswer, Value.Value);
+            return RawAnswer;
         }
 
         public void SetAnswerValue(string value)
         {
-            var rawAnswer = RawAnswer;
-            Source.Set(rawAnswer, value);
+            Source.Set(RawAnswer, value);
         }
     }
 }

@@ -153,15 +153,13 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                     {
                         Value.Value = null;
                     }
-                    var item = Items.FirstOrDefault(rb => value.Equals(rb.AnswerValue));
-                    SelectedItem.Value = item;
+                    SelectedItem.Value = Items.FirstOrDefault(rb => value.Equals(rb.AnswerValue));
                     return;
                 }
 
                 // Non-numeric input is treated as free text. It selects the ShowTextFieldIf choice
                 // and stores the text.
-                var question = Items.FirstOrDefault(rb => ShowTextFieldIf.ToString().Equals(rb.AnswerValue));
-                SelectedItem.Value = question;
+                SelectedItem.Value = Items.FirstOrDefault(rb => ShowTextFieldIf.ToString().Equals(rb.AnswerValue));
                 Value.Value = value;
             }
         }

@@ -53,8 +53,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Validators
 			var todayAsInt = (((today.Year * 100) + today.Month) * 100) + today.Day;
 			var birthdayAsInt = (((dateOfBirth.Year * 100) + dateOfBirth.Month) * 100) + dateOfBirth.Day;
 			var difference = todayAsInt - birthdayAsInt;
-			var age = difference / 10000;
-			return age;
+			return difference / 10000;
 		}
 	}
 }
