@@ -23,11 +23,11 @@ namespace AlsaNix.Core.Preparer.QuestionMatcher
 
 		public bool Matches(Question rawQuestion)
 		{
-			var check1 = Item?.Equals(rawQuestion.Item);
-			var check2 = Icode?.Equals(rawQuestion.ICode);
-			// check2 is null when Icode is null, and "!= false" accepts that case. A null Item
+			var itemMatches = Item?.Equals(rawQuestion.Item);
+			var icodeMatches = Icode?.Equals(rawQuestion.ICode);
+			// icodeMatches is null when Icode is null, and "!= false" accepts that case. A null Item
 			// always fails.
-			if ((check1 == true) && (check2 != false)) return true;
+			if ((itemMatches == true) && (icodeMatches != false)) return true;
 			return false;
 		}
 

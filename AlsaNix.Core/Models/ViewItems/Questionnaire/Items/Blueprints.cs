@@ -366,8 +366,8 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             // , Jane"; it is written only when Extension1 is empty.
             if (string.IsNullOrWhiteSpace(a.Extension1))
             {
-                var p = param.Patient;
-                a.Extension1 = $"{p.Lastname} , {p.Firstname}";
+                var patient = param.Patient;
+                a.Extension1 = $"{patient.Lastname} , {patient.Firstname}";
             }
 
             return new QuestionnaireTextInput.Blueprint(isMultiline: false, maxLength: 0);

@@ -146,9 +146,9 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         {
             internal override BaseMvxQuestion<DateTime?> BuildInternal(Instance.IQuestionnaireEntry parent)
             {
-                var q = new QuestionnaireDateInput(RawQuestion, RawAnswer, Source, UpdateAction, parent);
-                q.IsDateTime = true;
-                return q;
+                var question = new QuestionnaireDateInput(RawQuestion, RawAnswer, Source, UpdateAction, parent);
+                question.IsDateTime = true;
+                return question;
             }
         }
 

@@ -25,12 +25,12 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         {
         }
 
-        private void Build(QuestionnaireRadioButton mainQuestion, QuestionnaireTextInput depend)
+        private void Build(QuestionnaireRadioButton mainQuestion, QuestionnaireTextInput dependentQuestion)
         {
             MainQuestion = mainQuestion;
             MainQuestion.Value.ImmediateChanged += OnFieldsChanged;
 
-            _dependentQuestion = depend;
+            _dependentQuestion = dependentQuestion;
 
             Add(MainQuestion);
             // Runs once with the loaded answer so a stored "1" shows the follow-up straight away.
@@ -87,11 +87,11 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
             public IQuestionnaireEntry Build(IQuestionnaireEntry parent)
             {
-                var p = new QuestionnaireDiagnosticGroup(parent);
+                var group = new QuestionnaireDiagnosticGroup(parent);
 
-                p.Build(MainQuestion.Build(p) as QuestionnaireRadioButton,
-                    QuestionBlueprints[0].Build(p) as QuestionnaireTextInput);
-                return p;
+                group.Build(MainQuestion.Build(group) as QuestionnaireRadioButton,
+                    QuestionBlueprints[0].Build(group) as QuestionnaireTextInput);
+                return group;
             }
         }
     }

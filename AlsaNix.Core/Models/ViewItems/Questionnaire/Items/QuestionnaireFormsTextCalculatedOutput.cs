@@ -72,11 +72,11 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                 // Only radio buttons directly inside top-level groups are counted.
                 if (!(entry is QuestionnaireGroup group)) continue;
 
-                foreach (var q in group)
+                foreach (var groupEntry in group)
                 {
-                    if (!(q is QuestionnaireRadioButton maybe)) continue;
+                    if (!(groupEntry is QuestionnaireRadioButton radioButton)) continue;
 
-                    result += GetValueStrategy(maybe, extractStrategy);
+                    result += GetValueStrategy(radioButton, extractStrategy);
                 }
             }
 
@@ -100,14 +100,14 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
                     return 0;
 
             // Answers that are not integers add nothing.
-            if (!int.TryParse(extractStrategy(radioButton), out int aip))
+            if (!int.TryParse(extractStrategy(radioButton), out int answerValue))
                 return 0;
 
             // Area "F" is weighted: an answer of 4 adds 5.
             if (rbArea == "F")
-                return aip * 1.25;
+                return answerValue * 1.25;
 
-            return aip;
+            return answerValue;
         }
     }
 }

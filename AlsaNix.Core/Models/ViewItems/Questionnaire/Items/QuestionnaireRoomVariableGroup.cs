@@ -77,8 +77,8 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 			var nummerOfEntries = 0;
 			// Text that is not a whole number counts as zero and shows no copies. A negative count
 			// also shows none.
-			if (int.TryParse(_mainQuestion.Value.Value, out var num))
-				nummerOfEntries = num;
+			if (int.TryParse(_mainQuestion.Value.Value, out var count))
+				nummerOfEntries = count;
 
 			if (nummerOfEntries == 0)
 				return;

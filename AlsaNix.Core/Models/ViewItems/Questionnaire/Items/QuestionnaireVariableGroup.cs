@@ -91,8 +91,8 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 			_visibleChildren.Clear();
 			var nummerOfEntries = 0;
 			// Text that is not a whole number counts as zero and hides all children.
-			if (int.TryParse(_mainQuestion.Value.Value, out var num))
-				nummerOfEntries = num;
+			if (int.TryParse(_mainQuestion.Value.Value, out var count))
+				nummerOfEntries = count;
 
 			if (nummerOfEntries == 0)
 				return;
