@@ -259,22 +259,22 @@ namespace AlsaNix.Core.Preparer
 
         void FillVariableGroup(QuestionnaireVariableGroup.Blueprint group, QuestionnairePrepareParameter parameter)
         {
-            foreach (var subquestion in group.SubQuestions)
+            foreach (var subquestionMatcher in group.SubQuestions)
             {
 
                 // One sub-question matcher may match several raw questions; all of them are
                 // converted and added.
-                var subquestionBlue = parameter.RawQuestionnaire.Questions.Where(i => subquestion.Matches(i));
+                var subquestions = parameter.RawQuestionnaire.Questions.Where(i => subquestionMatcher.Matches(i));
 
-                if (!subquestionBlue.Any())
+                if (!subquestions.Any())
                 {
-                    Logger.Warning($"Group looked for question {subquestion} that were not found in questionnaire! ");
+                    Logger.Warning($"Group looked for question {subquestionMatcher} that were not found in questionnaire! ");
                     continue;
                 }
 
                 // Lazy SelectMany: conversion and answer registration happen only when
                 // AddQuestionBlueprints enumerates it.
-                var transformedSub = subquestionBlue.SelectMany(q => ConvertQuestion(q, parameter, true));
+                var transformedSub = subquestions.SelectMany(q => ConvertQuestion(q, parameter, true));
 
                 group.AddQuestionBlueprints(transformedSub);
             }
@@ -282,18 +282,18 @@ namespace AlsaNix.Core.Preparer
 
         void FillRoomGroup(QuestionnaireRoomVariableGroup.Blueprint group, QuestionnairePrepareParameter parameter)
         {
-            foreach (var subquestion in group.SubQuestions)
+            foreach (var subquestionMatcher in group.SubQuestions)
             {
 
-                var subquestionBlue = parameter.RawQuestionnaire.Questions.Where(i => subquestion.Matches(i));
+                var subquestions = parameter.RawQuestionnaire.Questions.Where(i => subquestionMatcher.Matches(i));
 
-                if (!subquestionBlue.Any())
+                if (!subquestions.Any())
                 {
-                    Logger.Warning($"Group looked for question {subquestion} that were not found in questionnaire! ");
+                    Logger.Warning($"Group looked for question {subquestionMatcher} that were not found in questionnaire! ");
                     continue;
                 }
 
-                var transformedSub = subquestionBlue.SelectMany(q => ConvertQuestion(q, parameter, true));
+                var transformedSub = subquestions.SelectMany(q => ConvertQuestion(q, parameter, true));
 
                 group.AddQuestionBlueprints(transformedSub);
             }
@@ -301,18 +301,18 @@ namespace AlsaNix.Core.Preparer
 
         void FillDiagnosticGroup(QuestionnaireDiagnosticGroup.Blueprint group, QuestionnairePrepareParameter parameter)
         {
-            foreach (var subquestion in group.SubQuestions)
+            foreach (var subquestionMatcher in group.SubQuestions)
             {
 
-                var subquestionBlue = parameter.RawQuestionnaire.Questions.Where(i => subquestion.Matches(i));
+                var subquestions = parameter.RawQuestionnaire.Questions.Where(i => subquestionMatcher.Matches(i));
 
-                if (!subquestionBlue.Any())
+                if (!subquestions.Any())
                 {
-                    Logger.Warning($"Group looked for question {subquestion} that were not found in questionnaire! ");
+                    Logger.Warning($"Group looked for question {subquestionMatcher} that were not found in questionnaire! ");
                     continue;
                 }
 
-                var transformedSub = subquestionBlue.SelectMany(q => ConvertQuestion(q, parameter, true));
+                var transformedSub = subquestions.SelectMany(q => ConvertQuestion(q, parameter, true));
 
                 group.AddQuestionBlueprints(transformedSub);
             }

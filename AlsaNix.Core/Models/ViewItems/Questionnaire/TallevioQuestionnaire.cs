@@ -26,12 +26,12 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire
 		/// </summary>
 		public bool IsCompleted()
 		{
-			var firstUnansweredQuestion = Root.Iterate().OfType<ITallevioSaveableQuestion>()
+			var firstSaveableQuestion = Root.Iterate().OfType<ITallevioSaveableQuestion>()
 				.FirstOrDefault();
-			if (firstUnansweredQuestion == null)
+			if (firstSaveableQuestion == null)
 				return true;
 			// Completed only when that first answer's Codtr is "1" or "4".
-			return firstUnansweredQuestion.RawAnswer.Codtr == TransferCode.Questionnaire.Complete || firstUnansweredQuestion.RawAnswer.Codtr == TransferCode.Questionnaire.CompleteAndReadyToSync;
+			return firstSaveableQuestion.RawAnswer.Codtr == TransferCode.Questionnaire.Complete || firstSaveableQuestion.RawAnswer.Codtr == TransferCode.Questionnaire.CompleteAndReadyToSync;
 		}
 
 		/// <summary>
@@ -44,8 +44,8 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire
 			var field = Root.Iterate().OfType<T>()
 				.FirstOrDefault(item =>
 				{
-					var value = item as ITallevioSaveableQuestion;
-					return (value != null) && matcher.Matches(value.RawQuestion);
+					var question = item as ITallevioSaveableQuestion;
+					return (question != null) && matcher.Matches(question.RawQuestion);
 				});
 
 			if (field == null)

@@ -217,14 +217,13 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         public static ActionQuestionPreparer.PrepareAction RoomGroup(params IQuestionMatcher[] subQuestionMatcher) =>
         (q, a, param) =>
         {
-            // Unlike Group, the header here is an int input, though the variable keeps the radio
-            // button name.
-            var radioButtonBlueprint = new QuestionnaireIntInput.Blueprint()
+            // Unlike Group, the header here is an int input.
+            var intInputBlueprint = new QuestionnaireIntInput.Blueprint()
             {
                 RawQuestion = q,
                 RawAnswer = a
             };
-            return new QuestionnaireRoomVariableGroup.Blueprint(q, radioButtonBlueprint, subQuestionMatcher);
+            return new QuestionnaireRoomVariableGroup.Blueprint(q, intInputBlueprint, subQuestionMatcher);
         };
 
         /// <summary>

@@ -39,11 +39,11 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         /// Order matters: Items must be filled before InitValues, because the AnswerValue setter
         /// looks the stored value up in Items.
         /// </summary>
-        public QuestionnaireRadioAndTextInput(Models.Database.User.Questionnaire.Question rawQuestion, Answer rawAnswer, AnswerSource source, Action updateAction, IQuestionnaireEntry parent, int ShowTextField)
+        public QuestionnaireRadioAndTextInput(Models.Database.User.Questionnaire.Question rawQuestion, Answer rawAnswer, AnswerSource source, Action updateAction, IQuestionnaireEntry parent, int showTextFieldIf)
             : base(rawQuestion, rawAnswer, updateAction, parent)
         {
             Source = source;
-            ShowTextFieldIf = ShowTextField;
+            ShowTextFieldIf = showTextFieldIf;
             
             InitRadioButtons();
             InitValues();

@@ -97,25 +97,25 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 			}
 		}
 
-		private void SetAnswerSource(TallevioQuestionBlueprint question, int i)
+		private void SetAnswerSource(TallevioQuestionBlueprint blueprint, int i)
 		{
 			// Copy 0 reads and writes Wert, and copies 1 to 4 use Extension1 to Extension4.
 			switch (i)
 			{
 				case 0:
-					question.Source = AnswerSource.Wert;
+					blueprint.Source = AnswerSource.Wert;
 					break;
 				case 1:
-					question.Source = AnswerSource.Extension1;
+					blueprint.Source = AnswerSource.Extension1;
 					break;
 				case 2:
-					question.Source = AnswerSource.Extension2;
+					blueprint.Source = AnswerSource.Extension2;
 					break;
 				case 3:
-					question.Source = AnswerSource.Extension3;
+					blueprint.Source = AnswerSource.Extension3;
 					break;
 				case 4:
-					question.Source = AnswerSource.Extension4;
+					blueprint.Source = AnswerSource.Extension4;
 					break;
 			}
 		}
