@@ -89,7 +89,7 @@ namespace AlsaNix.Core.ViewModels
             Items.ReplaceWith(result);
         }
 
-        private async Task OnItemClicked(CaregiverEntryProjection arg) => await ApplyContactPerson(arg.Id);
+        private async Task OnItemClicked(CaregiverEntryProjection caregiver) => await ApplyContactPerson(caregiver.Id);
 
         private async Task ApplyContactPerson(int contactPersonId)
         {

@@ -195,9 +195,9 @@ namespace AlsaNix.Core.ViewModels
                 _activeSync = null;
         }
 
-        private void OnSyncFinished(SyncFinishedEvent obj)
+        private void OnSyncFinished(SyncFinishedEvent finishedEvent)
         {
-            var syncProgress = obj.Progress;
+            var syncProgress = finishedEvent.Progress;
 
             // Ignores finish events from any sync other than the one shown here, for example one
             // replaced after a re-login.
@@ -213,7 +213,7 @@ namespace AlsaNix.Core.ViewModels
             }
             else
             {
-                OnSyncError(obj).FireAndForget();
+                OnSyncError(finishedEvent).FireAndForget();
             }
 
             // Deregistered after dispatching; an error path that starts a new sync has already
@@ -221,9 +221,9 @@ namespace AlsaNix.Core.ViewModels
             DeregisterSync(syncProgress);
         }
 
-        private async Task OnSyncError(SyncFinishedEvent obj)
+        private async Task OnSyncError(SyncFinishedEvent finishedEvent)
         {
-            var exception = obj.Progress.Exception;
+            var exception = finishedEvent.Progress.Exception;
 
             ErrorText.Value = TextSource.GetText(ErrorLogger.GetErrorKey(exception));
             CancelButtonVisible.Value = true;

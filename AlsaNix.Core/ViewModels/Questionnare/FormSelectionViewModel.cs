@@ -46,9 +46,9 @@ namespace AlsaNix.Core.ViewModels.Questionnare
         #region Constructors
 
         [Preserve]
-        public FormSelectionViewModel(IMvxNavigationService navigationService, IPatientService clientService, IQuestionnaireService questionnaireService, IPopupService _popupService)
+        public FormSelectionViewModel(IMvxNavigationService navigationService, IPatientService clientService, IQuestionnaireService questionnaireService, IPopupService popupService)
         {
-            this._popupService = _popupService.NotNull();
+            this._popupService = popupService.NotNull();
             this._navigationService = navigationService.NotNull();
             this._clientService = clientService.NotNull();
             this._questionnaireService = questionnaireService.NotNull();
@@ -122,11 +122,11 @@ namespace AlsaNix.Core.ViewModels.Questionnare
             await CheckIfCaregiverSetAndDispatchNavigation(Parameter.WithForm(item.Form));
         }
 
-        private async Task OnItemLongClicked(SelectableFormViewModel arg)
+        private async Task OnItemLongClicked(SelectableFormViewModel item)
         {
             // Locked and finished forms cannot be deleted, so the long press does nothing for
             // them.
-            if (arg.State == FormState.Locked || arg.State == FormState.Finished)
+            if (item.State == FormState.Locked || item.State == FormState.Finished)
                 return;
 
             var res = await _popupService.Alert(TextSource.GetText("dialog_attention"),
@@ -137,17 +137,17 @@ namespace AlsaNix.Core.ViewModels.Questionnare
             if (res != Services.Popup.AlertResult.Yes)
                 return;
 
-            await _questionnaireService.DeleteForm(Parameter.PatientId, arg.Form.Position);
+            await _questionnaireService.DeleteForm(Parameter.PatientId, item.Form.Position);
 
             // Forces the reload, since the flag may be false while the view is visible.
             _needsUpdate = true;
             await LoadForms().AnyContext();
         }
 
-        private async Task OnNewFormClicked(int arg)
+        private async Task OnNewFormClicked(int formTypeIndex)
         {
             // This mutates and returns the shared Parameter rather than a copy.
-            var formToCreate = Parameter.WithFormType(_formTypes[arg], _maxPos);
+            var formToCreate = Parameter.WithFormType(_formTypes[formTypeIndex], _maxPos);
             await _questionnaireService.CreateFormStub(formToCreate);
 
             await CheckIfCaregiverSetAndDispatchNavigation(formToCreate);

@@ -77,11 +77,11 @@ limit 1
 		{
 			var query = FilledStateQuery(_questionnaireMapping);
 			// The client id is bound as parameter ?1 rather than written into the SQL text.
-			var answer = await connection.QueryAsync<QuestionnaireFilledStateProjection>(query, _clientId).AnyContext();
+			var rows = await connection.QueryAsync<QuestionnaireFilledStateProjection>(query, _clientId).AnyContext();
 			// Cancellation is checked only after the query has finished, so a running query is not
 			// interrupted.
 			ct.ThrowIfCancellationRequested();
-			var first = answer.FirstOrDefault();
+			var first = rows.FirstOrDefault();
 			// With no row for the client, the result reports neither editing nor existing; Locked
 			// keeps its default value.
 			if (first == null)

@@ -122,7 +122,7 @@ namespace AlsaNix.Core.Services.Sync.Steps
         private Task<List<ContactPerson>> LoadContactData(SQLiteAsyncConnectionExt connection)
         {
             return connection.Table<ContactPerson>()
-                .Where(answer => answer.Codtr == "4")
+                .Where(contactPerson => contactPerson.Codtr == "4")
                 .ToListAsync();
         }
 
