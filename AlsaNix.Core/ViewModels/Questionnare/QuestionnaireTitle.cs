@@ -13,8 +13,8 @@ namespace AlsaNix.Core.ViewModels.Questionnare
         {
             return version switch
             {
-                3 => GetQuestionnaireAdminTitleV3(type),
-                _ => GetQuestionnaireAdminTitleV2(type),
+                3 => GetQuestionnaireTitleV3(type),
+                _ => GetQuestionnaireTitleV2(type),
             };
         }
 
@@ -22,13 +22,13 @@ namespace AlsaNix.Core.ViewModels.Questionnare
         {
             return version switch
             {
-                3 => GetQuestionnaireAdminTitleShortV3(type),
-                _ => GetQuestionnaireAdminTitleShortV2(type),
+                3 => GetQuestionnaireTitleShortV3(type),
+                _ => GetQuestionnaireTitleShortV2(type),
             };
         }
 
 
-        private static string GetQuestionnaireAdminTitleV2(QuestionnaireType type)
+        private static string GetQuestionnaireTitleV2(QuestionnaireType type)
         {
             return type switch
             {
@@ -40,7 +40,7 @@ namespace AlsaNix.Core.ViewModels.Questionnare
             };
         }
 
-        private static string GetQuestionnaireAdminTitleV3(QuestionnaireType type)
+        private static string GetQuestionnaireTitleV3(QuestionnaireType type)
         {
             return type switch
             {
@@ -52,7 +52,7 @@ namespace AlsaNix.Core.ViewModels.Questionnare
             };
         }
 
-        private static string GetQuestionnaireAdminTitleShortV2(QuestionnaireType type)
+        private static string GetQuestionnaireTitleShortV2(QuestionnaireType type)
         {
             return type switch
             {
@@ -64,7 +64,7 @@ namespace AlsaNix.Core.ViewModels.Questionnare
             };
         }
 
-        private static string GetQuestionnaireAdminTitleShortV3(QuestionnaireType type)
+        private static string GetQuestionnaireTitleShortV3(QuestionnaireType type)
         {
             return type switch
             {
