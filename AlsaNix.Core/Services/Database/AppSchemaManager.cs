@@ -67,15 +67,13 @@ namespace AlsaNix.Core.Services.Database
         /// </summary>
         private static IEnumerable<Type> GetUserModelTypes()
         {
-            var types = new List<Type>
+            return new List<Type>
             {
                 typeof(Form),
                 typeof(ContactPerson),
                 typeof(Models.Database.Patient),
                 typeof(Personal),
             };
-
-            return types;
         }
     }
 }

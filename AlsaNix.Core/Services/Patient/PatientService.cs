@@ -57,8 +57,7 @@ namespace AlsaNix.Core.Services.Patient
 		public async Task<List<PatientListEntryProjection>> Search(string searchText)
 		{
 			var activeStaff = await _staffService.GetCurrentUser().AnyContext();
-			var result = await activeStaff.Connection.RunInTransaction(c => SearchInternal(c, searchText)).AnyContext();
-			return result;
+			return await activeStaff.Connection.RunInTransaction(c => SearchInternal(c, searchText)).AnyContext();
 		}
 
 		private Task<List<PatientListEntryProjection>> SearchInternal(SQLiteAsyncConnectionExt connection, string searchText)

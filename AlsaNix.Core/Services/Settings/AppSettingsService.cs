@@ -105,7 +105,7 @@ namespace AlsaNix.Core.Services.Settings
                 var value = await c.FindAsync<DbAppSettings>(setting.Key).AnyContext();
                 // A missing row passes null to the parser, which then returns the setting's
                 // default; the cast throws if T does not match the setting's value type.
-                return (T)setting.Get(value?.Value ?? null);
+                return (T)setting.Get(value?.Value);
             });
         }
 

@@ -101,13 +101,11 @@ namespace AlsaNix.Core.Services.Sync.Steps
 
         private async Task<SyncUpload> GetDataToSend(SyncParameter parameter)
         {
-            var data = new SyncUpload
+            return new SyncUpload
             {
                 Answers = await LoadQuestionnaireData(parameter.Connection).AnyContext(),
                 ContactPerson = await LoadContactData(parameter.Connection).AnyContext()
             };
-
-            return data;
         }
 
         private Task<List<Answer>> LoadQuestionnaireData(SQLiteAsyncConnectionExt connection)
