@@ -56,8 +56,8 @@ namespace AlsaNix.Core.Services
 
             // Add throws if the device id or version contains characters not allowed in a header
             // value.
-            client.DefaultRequestHeaders.Add("X-TALLEVIO-Device-ID", deviceId);
-            client.DefaultRequestHeaders.Add("X-TALLEVIO-AppVersion", appversion);
+            client.DefaultRequestHeaders.Add(Constants.Network.Header.DeviceId, deviceId);
+            client.DefaultRequestHeaders.Add(Constants.Network.Header.AppVersion, appversion);
         }
     }
 }

@@ -48,7 +48,7 @@ namespace AlsaNix.Core.ViewModels
 			SearchText.Changed     += SearchText_Changed;
 			SearchTask             =  new DeferredTask(ExecuteSearch, Constants.PatientSearch.SearchDelay);
 
-			Title = "TALLEVIO® FORMS Mobile";
+			Title = Constants.AppName;
 		}
 
 

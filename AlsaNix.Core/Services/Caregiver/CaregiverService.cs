@@ -52,7 +52,7 @@ namespace AlsaNix.Core.Services.Caregiver
                     PatientId = newCaregiver.PatientId,
                     Prename = newCaregiver.LastName,
                     Name = newCaregiver.FirstName,
-                    Birthdate = newCaregiver.BirthDate.Date.ToString("dd.M.yyyy"),
+                    Birthdate = newCaregiver.BirthDate.Date.ToString(Constants.TallevioDateFormat),
                     CivilState = newCaregiver.CivilState,
                     Relationship = newCaregiver.Relationship,
                     Cohabitant = newCaregiver.Cohabitant,

@@ -45,7 +45,7 @@ namespace AlsaNix.Core.Services.Staff
 
         public async Task<bool> CheckForStaff(Models.Network.BackendData backend, string staffId)
         {
-            var url = backend.Url + "?ALSANIXMobile/1_0/" + CheckUserUrl;
+            var url = backend.Url + "?" + ServiceConstants.BackendUrlSegment + CheckUserUrl;
             var request = new UserExistsRequest {UserId = staffId};
 
             var response = await _httpClient.PostParsed<UserExistsResponse>(url, request).AnyContext();
@@ -56,7 +56,7 @@ namespace AlsaNix.Core.Services.Staff
         public async Task<DbActiveStaff> AuthenticateOnline(string staffId, string password)
         {
             var backend = await _companyRegistrationService.GetLocalBackend().AnyContext();
-            var url = backend.Url + "?ALSANIXMobile/1_0/" + AuthUrl;
+            var url = backend.Url + "?" + ServiceConstants.BackendUrlSegment + AuthUrl;
             var request = new AuthRequest()
             {
                 UserId = staffId,

@@ -48,7 +48,7 @@ namespace AlsaNix.Core.Services.Sync.Steps
         {
             var backend = await _companyRegistrationService.GetLocalBackend();
             // Throws if no server is stored locally, because backend would then be null.
-            return $"{backend.Url}?ALSANIXMobile/1_0/sync&token={completnessAcknowledgementToken}";
+            return $"{backend.Url}?{ServiceConstants.BackendUrlSegment}{SyncUrl}&token={completnessAcknowledgementToken}";
         }
     }
 }

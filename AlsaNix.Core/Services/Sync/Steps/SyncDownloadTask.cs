@@ -68,14 +68,14 @@ namespace AlsaNix.Core.Services.Sync.Steps
         private async Task<string> GetSyncQueryUrl()
         {
             var backend = await _companyRegistrationService.GetLocalBackend();
-            return $"{backend.Url}?ALSANIXMobile/1_0/{SyncUrl}";
+            return $"{backend.Url}?{ServiceConstants.BackendUrlSegment}{SyncUrl}";
         }
 
         private async Task<string> GetFullSyncQueryUrl()
         {
             var backend = await _companyRegistrationService.GetLocalBackend();
             // Same as the delta URL, with "&full" appended to ask for all data.
-            return $"{backend.Url}?ALSANIXMobile/1_0/{SyncUrl}&full";
+            return $"{backend.Url}?{ServiceConstants.BackendUrlSegment}{SyncUrl}&full";
         }
     }
 }

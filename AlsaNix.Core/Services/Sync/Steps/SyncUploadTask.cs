@@ -144,7 +144,7 @@ namespace AlsaNix.Core.Services.Sync.Steps
 
             // The route is placed after "?" in the backend URL, as in
             // "<backend>?ALSANIXMobile/1_0/sync".
-            return $"{backend.Url}?ALSANIXMobile/1_0/{SyncUrl}";
+            return $"{backend.Url}?{ServiceConstants.BackendUrlSegment}{SyncUrl}";
         }
 
 
