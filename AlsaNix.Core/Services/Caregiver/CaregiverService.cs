@@ -57,7 +57,7 @@ namespace AlsaNix.Core.Services.Caregiver
                     Relationship = newCaregiver.Relationship,
                     Cohabitant = newCaregiver.Cohabitant,
                     Profession = newCaregiver.Profession,
-                    Codtr = "4"
+                    Codtr = TransferCode.Normal.CompleteAndReadyToSync
                 };
 
                 // Returns the value InsertAsync reports, not the new ContactPersonId.

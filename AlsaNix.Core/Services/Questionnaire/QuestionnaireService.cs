@@ -8,6 +8,7 @@ using Prinonor.Common.Sqlite.Database;
 using Prinonor.Common.Sqlite.Extensions;
 using Prinonor.Common.Sqlite.Utils.Batch;
 using AlsaNix.Core.Extensions;
+using AlsaNix.Core.Models.Database;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.Services.Questionnaire.Queries;
 using AlsaNix.Core.Services.Settings;
@@ -99,14 +100,14 @@ namespace AlsaNix.Core.Services.Questionnaire
                 await c.InsertAsync(new Answer
 		        {
 			        Id = idCounter,
-			        Frage_Id = 0L,
+			        Frage_Id = Constants.Questionnaire.StubQuestionId,
 			        Erdat = created,
 			        Aendat = created,
-			        Assessment = 1,
+			        Assessment = Constants.Questionnaire.AssessmentIdForFirstAssessment,
 			        Patientennummer = formParameter.PatientId,
 			        Extension4 = formParameter.FormTypeId.ToString(),
 			        Datum = created,
-                    Codtr = "2",
+                    Codtr = TransferCode.Questionnaire.Editing,
 			        Pos = formParameter.Position,
 			        Version = 1
 		        });
@@ -165,7 +166,7 @@ namespace AlsaNix.Core.Services.Questionnaire
             var formTypeIdString = parameter.FormTypeId.ToString();
             // Finds the header row with the same keys CreateFormStub wrote: Frage_Id 0, position,
             // patient and the form type id as text.
-            var headerAnswer = await user.Connection.RunInTransaction(c => c.GetAsync<Answer>(a => a.Frage_Id == 0 && a.Pos == parameter.Position && a.Patientennummer == parameter.PatientId && a.Extension4 == formTypeIdString)).AnyContext();
+            var headerAnswer = await user.Connection.RunInTransaction(c => c.GetAsync<Answer>(a => a.Frage_Id == Constants.Questionnaire.StubQuestionId && a.Pos == parameter.Position && a.Patientennummer == parameter.PatientId && a.Extension4 == formTypeIdString)).AnyContext();
             // The header row is stamped like every other answer, so its Codtr also records whether
             // the form is completed ("4") or in progress ("2").
             answers.Insert(0, headerAnswer);
@@ -209,8 +210,8 @@ namespace AlsaNix.Core.Services.Questionnaire
 
 	        // Datum ends up holding the form date, not the save time.
 	        answer.Datum = formDateTime;
-            answer.Codtr = doComplete ? "4" : "2";
-	        answer.Assessment = 1;
+            answer.Codtr = doComplete ? TransferCode.Questionnaire.CompleteAndReadyToSync : TransferCode.Questionnaire.Editing;
+	        answer.Assessment = Constants.Questionnaire.AssessmentIdForFirstAssessment;
 	        answer.Patientennummer = parameter.PatientId;
 	        answer.Aenid = staff.StaffId;
 	        answer.Pos = parameter.Position;

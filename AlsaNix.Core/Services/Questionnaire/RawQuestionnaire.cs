@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using AlsaNix.Core.Models.Database;
 using AlsaNix.Core.Models.Database.User.Questionnaire;
 using AlsaNix.Core.ViewModels;
 
@@ -43,10 +44,10 @@ namespace AlsaNix.Core.Services.Questionnaire
         {
             foreach (var answer in AllAnswers.Values)
             {
-                if (answer.Codtr != "2")
+                if (answer.Codtr != TransferCode.Questionnaire.Editing)
                 {
                     answer.ResetForNewAnswer();
-                    answer.Codtr = "2";
+                    answer.Codtr = TransferCode.Questionnaire.Editing;
                 }
             }
         }

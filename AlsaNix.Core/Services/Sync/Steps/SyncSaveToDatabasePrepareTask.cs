@@ -55,7 +55,7 @@ namespace AlsaNix.Core.Services.Sync.Steps
             List<T> data) where T : TransferEntity
         {
             // Regular entities use deletion code "3".
-            CreateTask<T, long>(tasks, parameter, data, "3");
+            CreateTask<T, long>(tasks, parameter, data, TransferCode.Normal.Delete);
         }
 
         private void CreateQuestionnaireTask<T, TId>(List<ISyncSaveToDatabaseWorker> tasks,

@@ -113,14 +113,14 @@ namespace AlsaNix.Core.Services.Sync.Steps
             // Codtr "4" marks rows waiting to be uploaded; the same value is used for contact
             // persons below.
             return connection.Table<Answer>()
-                .Where(answer => answer.Codtr == "4")
+                .Where(answer => answer.Codtr == TransferCode.Questionnaire.CompleteAndReadyToSync)
                 .ToListAsync();
         }
 
         private Task<List<ContactPerson>> LoadContactData(SQLiteAsyncConnectionExt connection)
         {
             return connection.Table<ContactPerson>()
-                .Where(contactPerson => contactPerson.Codtr == "4")
+                .Where(contactPerson => contactPerson.Codtr == TransferCode.Normal.CompleteAndReadyToSync)
                 .ToListAsync();
         }
 
