@@ -14,13 +14,13 @@ namespace AlsaNix.Droid.Controls
 
         readonly GestureDetector gestureDetector;
 
-        public SwipeListener(Android.Content.Context c, Action left, Action right)
+        public SwipeListener(Android.Content.Context context, Action left, Action right)
         {
             OnSwipeLeft = left;
             OnSwipeRight = right;
             // Actions are passed to the gesture listener at construction; reassigning the public
             // fields later does not change what it calls.
-            gestureDetector = new GestureDetector(c, new GestureListener(OnSwipeLeft, OnSwipeRight));
+            gestureDetector = new GestureDetector(context, new GestureListener(OnSwipeLeft, OnSwipeRight));
         }
 
         public bool OnTouch(View v, MotionEvent e)

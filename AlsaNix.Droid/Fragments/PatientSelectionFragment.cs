@@ -48,11 +48,11 @@ namespace AlsaNix.Droid.Fragments
 		protected override void CustomizeMenu(IMenu menu)
 		{
 			// The ids "memu_log" and "menu_logout" must match the overflow menu resource.
-			var item1 = menu.FindItem(Resource.Id.memu_log);
+			var logItem = menu.FindItem(Resource.Id.memu_log);
 			// ViewModel may not be set yet when the menu is built, so titles can be null.
-			item1?.SetTitle(ViewModel?.LogCommandTitle);
-			var item = menu.FindItem(Resource.Id.menu_logout);
-			item?.SetTitle(ViewModel?.LogoutCommandTitle);
+			logItem?.SetTitle(ViewModel?.LogCommandTitle);
+			var logoutItem = menu.FindItem(Resource.Id.menu_logout);
+			logoutItem?.SetTitle(ViewModel?.LogoutCommandTitle);
 		}
 
 		public bool OnClick(IMenuItem item)

@@ -52,9 +52,9 @@ namespace AlsaNix.Droid.Controls.RecyclerView
             }
 
             // A null item throws here, before the null fallback in the warning below.
-            if (_layoutMap.TryGetValue(forItemObject.GetType(), out var val))
+            if (_layoutMap.TryGetValue(forItemObject.GetType(), out var layoutId))
             {
-                return val;
+                return layoutId;
             }
 
             Logger.Warning($@"Could not create view for type '{forItemObject?.GetType()?.Name ?? @"null"}'");

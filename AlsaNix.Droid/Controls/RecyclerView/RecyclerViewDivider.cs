@@ -61,17 +61,17 @@ namespace AlsaNix.Droid.Controls.RecyclerView
             }
         }
 
-        private static bool DoShowDivider(AndroidX.RecyclerView.Widget.RecyclerView.Adapter adpater, AndroidX.RecyclerView.Widget.RecyclerView.LayoutParams parameter,
+        private static bool DoShowDivider(AndroidX.RecyclerView.Widget.RecyclerView.Adapter adapter, AndroidX.RecyclerView.Widget.RecyclerView.LayoutParams parameter,
             AndroidX.RecyclerView.Widget.RecyclerView parent)
         {
             // In normal order the last item has no divider; in reverse layout the item at position
             // 0 has none.
             if (!((parent.GetLayoutManager() as LinearLayoutManager)?.ReverseLayout ?? false))
             {
-                return parameter.ViewAdapterPosition < adpater.ItemCount - 1;
+                return parameter.ViewAdapterPosition < adapter.ItemCount - 1;
             }
 
-            return parameter.ViewAdapterPosition > 0 && parameter.ViewAdapterPosition < adpater.ItemCount;
+            return parameter.ViewAdapterPosition > 0 && parameter.ViewAdapterPosition < adapter.ItemCount;
         }
     }
 }
