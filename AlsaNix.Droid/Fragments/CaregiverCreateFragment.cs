@@ -37,21 +37,21 @@ namespace AlsaNix.Droid.Fragments
 			// Null root because the view belongs to the alert dialog, not to a fragment container.
 			var view = this.BindingInflate(Resource.Layout.fragment_caregiver_create, null);
 
-			var dialog = new AndroidX.AppCompat.App.AlertDialog.Builder(Activity);
+			var builder = new AndroidX.AppCompat.App.AlertDialog.Builder(Activity);
 
 			// Set Title.
-			dialog.SetTitle(ViewModel.TextSource.GetText("caregiver_create_title"));
+			builder.SetTitle(ViewModel.TextSource.GetText("caregiver_create_title"));
 
-			dialog.SetView(view);
+			builder.SetView(view);
 			// The fragment itself is the cancel listener, so OnCancel below runs when the dialog
 			// is cancelled by back press or by touching outside it.
-			dialog.SetOnCancelListener(this);
+			builder.SetOnCancelListener(this);
 
 			// Bindings are applied before the dialog is created; the view tree already exists, so
 			// nothing waits for the dialog to show.
 			Bind(view);
 
-			var alertDialog = dialog.Create();
+			var alertDialog = builder.Create();
 
 			return alertDialog;
 		}

@@ -88,8 +88,8 @@ namespace AlsaNix.Droid.Fragments
 
 		protected override void CustomizeMenu(IMenu menu)
 		{
-			var new_patient = menu.FindItem(Resource.Id.menu_aktion);
-			new_patient?.SetTitle(ViewModel.TextSource.GetText("questionnaire_create_new"));
+			var createItem = menu.FindItem(Resource.Id.menu_aktion);
+			createItem?.SetTitle(ViewModel.TextSource.GetText("questionnaire_create_new"));
 		}
 
 		public bool OnClick(IMenuItem item)
