@@ -51,9 +51,7 @@ namespace AlsaNix.Droid.Fragments
 			// nothing waits for the dialog to show.
 			Bind(view);
 
-			var alertDialog = builder.Create();
-
-			return alertDialog;
+			return builder.Create();
 		}
 
 		private void Bind(View view)
