@@ -119,14 +119,14 @@ namespace AlsaNix.Droid
 
         protected override void FillValueConverters(IMvxValueConverterRegistry registry)
         {
-            Action<IMvxValueCombinerRegistry> whenOverwritten = combinerRegistry =>
+            Action<IMvxValueCombinerRegistry> addCombiner = combinerRegistry =>
             {
                 combinerRegistry.AddOrOverwrite("CombineValidationErrors", new ValidationErrorCombiner());
             };
             // The combiner registry may not exist yet when converters are filled, so the combiner
             // is added through a callback that runs once the registry is registered rather than
             // resolved directly here.
-            Mvx.CallbackWhenRegistered(whenOverwritten);
+            Mvx.CallbackWhenRegistered(addCombiner);
             base.FillValueConverters(registry);
             // Runs after the base call, so these entries replace any converter the base setup
             // registered under the same name; binding expressions must use exactly these names.
