@@ -65,7 +65,7 @@ namespace AlsaNix.Droid.Controls.EditText
 
                 // From API 21 the typed array resolves drawables directly; older levels go through
                 // AppCompatResources so compat drawables load.
-                if ((int)global::Android.OS.Build.VERSION.SdkInt >= 21)
+                if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.Lollipop)
                 {
                     leftDrawable = attributeArray.GetDrawable(Resource.Styleable.TallevioEditText_drawableLeft);
                     rightDrawable = attributeArray.GetDrawable(Resource.Styleable.TallevioEditText_drawableRight);
