@@ -32,7 +32,7 @@ namespace AlsaNix.Core.Converter
 			// becomes "05.3.2024".
 			if (format == "TALLEVIO_Date")
 			{
-				return value.ToString("dd.M.yyyy");
+				return value.ToString(Constants.TallevioDateFormat);
 			}
 
 			if (format == "TALLEVIO_DateTime")

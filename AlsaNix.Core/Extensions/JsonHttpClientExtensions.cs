@@ -10,8 +10,8 @@ namespace AlsaNix.Core.Extensions
         public static void AddAuthHeader(this JsonHttpClient client, string token)
         {
             // The old header is removed first, since Add would otherwise keep both values.
-            client.Client.DefaultRequestHeaders.Remove("Authorization");
-            client.Client.DefaultRequestHeaders.Add("Authorization", Constants.Network.HeaderValues.AuthValue(token));
+            client.Client.DefaultRequestHeaders.Remove(Constants.Network.Header.Authorization);
+            client.Client.DefaultRequestHeaders.Add(Constants.Network.Header.Authorization, Constants.Network.HeaderValues.AuthValue(token));
         }
     }
 }

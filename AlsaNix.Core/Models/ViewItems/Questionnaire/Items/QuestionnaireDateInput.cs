@@ -111,7 +111,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
 
         private static DateTime? ParseDate(string wert)
         {
-            if (DateTime.TryParseExact(wert, "dd.M.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out DateTime result))
+            if (DateTime.TryParseExact(wert, Constants.TallevioDateFormat, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out DateTime result))
                 return result;
             return null;
         }
@@ -190,7 +190,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         {
             // Writes back in the same format and culture that Parse reads, so a saved answer loads
             // again unchanged; a null value is passed on as null.
-            Source.Set(RawAnswer, Value.Value?.ToString(IsDateTime ?  "dd.M.yyyy HH:mm" : "dd.M.yyyy", CultureInfo.InvariantCulture));
+            Source.Set(RawAnswer, Value.Value?.ToString(IsDateTime ?  Constants.TallevioDateTimeFormat : Constants.TallevioDateFormat, CultureInfo.InvariantCulture));
             return RawAnswer;
         }
 
