@@ -37,7 +37,7 @@ namespace AlsaNix.Core.Converter
 
 			if (format == "TALLEVIO_DateTime")
 			{
-				return value.ToString("dd.M.yyyy HH:mm");
+				return value.ToString(Constants.TallevioDateTimeFormat);
 			}
 
 			// Any other string is passed straight to DateTime.ToString, so an invalid format

@@ -99,7 +99,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
             // kept when the questionnaire is rebuilt.
             if (string.IsNullOrWhiteSpace(a.Wert))
             {
-                a.Wert = now.ToString("dd.M.yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture);
+                a.Wert = now.ToString(Constants.TallevioDateTimeFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return new QuestionnaireDateInput.Blueprint();

@@ -104,7 +104,7 @@ namespace AlsaNix.Core.Models.ViewItems.Questionnaire.Items
         {
             // Text that does not match the format yields null instead of throwing, so an
             // unreadable stored answer shows as empty.
-            if (DateTime.TryParseExact(wert, "dd.M.yyyy HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out DateTime result))
+            if (DateTime.TryParseExact(wert, Constants.TallevioDateTimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out DateTime result))
                 return result;
             return null;
         }
